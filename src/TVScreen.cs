@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class TVScreen : MonoBehaviour {
+
+	private Game game;
+
+	// Use this for initialization
+	void Start () {
+		game = Game.instance;
+	}
+	
+	/// <summary>
+	/// Tapping the screen triggers the action button with false as its argument.
+	/// </summary>
+	void OnMouseDown() {
+		bool isOver = true; // we can assume its already past the input checks by this point
+		if( isOver ) {
+			GUIController.instance.TapActionButton( false );
+		}
+	}
+}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Fyber;
 
 public class Car : MonoBehaviour {
 	public Game game;

@@ -2018,7 +2018,8 @@ public class Game : MonoBehaviour
 		IceBreaker,
 		RocketLauncher,
 		FishGrenade,
-		DynamitePlunger
+		DynamitePlunger,
+		SnowGoBlue
 	}
 
 	public struct GhostFrame
@@ -2138,6 +2139,22 @@ public class Game : MonoBehaviour
 
 	public void ScheduleDailyLocalNotifications ()
 	{
+		UnityEngine.iOS.NotificationServices.CancelAllLocalNotifications ();
+		if (dailyNotifications.Length > 0)
+		{
+			UnityEngine.iOS.LocalNotification daily = new UnityEngine.iOS.LocalNotification ();
+			daily.fireDate = DateTime.Now.AddDays (1);
+			daily.repeatInterval = UnityEngine.iOS.CalendarUnit.Day;
+			daily.alertBody = dailyNotifications[UnityEngine.Random.Range (0, dailyNotifications.Length)];
+			UnityEngine.iOS.NotificationServices.ScheduleLocalNotification (daily);
+		}
+		if (spinNotifications.Length > 0 && GachaManager.instance.timeUntilReady > 0)
+		{
+			UnityEngine.iOS.LocalNotification spin = new UnityEngine.iOS.LocalNotification ();
+			spin.fireDate = DateTime.Now.AddSeconds (GachaManager.instance.timeUntilReady);
+			spin.alertBody = spinNotifications[UnityEngine.Random.Range (0, spinNotifications.Length)];
+			UnityEngine.iOS.NotificationServices.ScheduleLocalNotification (spin);
+		}
 	}
 
 }

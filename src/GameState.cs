@@ -67,7 +67,7 @@ public class GameState : MonoBehaviour {
 		case InterfaceElement.Carousel:
 			return state == GameStates.MainMenu;
 		case InterfaceElement.PauseButton:
-			return state == GameStates.Playing ||
+			return state == GameStates.Play ||
 						 state == GameStates.Pause;
 		case InterfaceElement.RetryPanel:
 			return state == GameStates.CarSelection;
@@ -95,7 +95,7 @@ public class GameState : MonoBehaviour {
 			return state == GameStates.CarSelection ||
 						 state == GameStates.Pause ||
 						 state == GameStates.ObjectiveReview ||
-						 state == GameStates.Playing ||
+						 state == GameStates.Play ||
 						 (
 							 state == GameStates.GameOver &&
 							 GUIController.instance.payCashContinueSlidingTransform.isItIn

@@ -17,6 +17,7 @@ public class LeaderboardsHelper : MonoBehaviour
 
 	void Start()
 	{
+		Social.localUser.Authenticate(success => { if(success) playerAuthenticated(); });
 	}
 
 	void playerAuthenticated()
@@ -40,10 +41,12 @@ public class LeaderboardsHelper : MonoBehaviour
 
 	static public void LogResult(string leaderboardId, int value)
 	{
+		Social.ReportScore(value, leaderboardId, success => { if(!success) print("Score not reported to " + leaderboardId); });
 	}
 
 	public static void ShowTrackLeaderboards(int trackIndex)
 	{
 		string key = "laps" + (trackIndex+1).ToString();
+		UnityEngine.SocialPlatforms.GameCenter.GameCenterPlatform.ShowLeaderboardUI(key, TimeScope.AllTime);
 	}
 }

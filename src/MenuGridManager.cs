@@ -54,5 +54,6 @@ public class MenuGridManager : MonoBehaviour {
 	}
 	
 	public void UnselectAllCars() {
+		foreach( WheelCar wheelCar in WheelCarSelector.instance.wheelCars ) wheelCar.selected = false;
 	}
 }

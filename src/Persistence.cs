@@ -233,7 +233,7 @@ public class Persistence : MonoBehaviour
 		return PlayerPrefs.HasKey("unlocked " + thing);
 	}
 
-	public static bool UnlockThing(string thing, int price, bool isTrack, bool log = true)
+	public static bool UnlockThing(string thing, int price = 0, bool isTrack = false, bool log = true)
 	{
 		PlayerPrefs.SetInt("unlocked " + thing, 1);
 		PlayerPrefs.Save();

@@ -1,0 +1,10 @@
+public enum AdType
+{
+	ContinueAd,
+	CashAd,
+	HurryAd,
+	InterstitialAd,
+	BonusPotatoInterstitial,
+	InterstitialAfterPlay,
+	InterstitialBeforePlay
+}

@@ -1,0 +1,10 @@
+public enum CarActionType
+{
+	Turbo,
+	TimeToughen,
+	Jump,
+	Hover,
+	Rewind,
+	SlowMotion,
+	Energize
+}

@@ -1,0 +1,6 @@
+public enum ControlTypes
+{
+	Swipe,
+	Button,
+	Left_Right
+}

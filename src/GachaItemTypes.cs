@@ -1,0 +1,8 @@
+public enum GachaItemTypes
+{
+	Cash,
+	TestDrive,
+	UnlockCar,
+	FullRepairs,
+	TryAgain
+}

@@ -1,0 +1,7 @@
+public enum GameVariant
+{
+	iOSFree,
+	standardFree,
+	tvOSFree,
+	AndroidFree
+}

@@ -1,0 +1,17 @@
+public enum InterfaceElement
+{
+	Blinds,
+	Carousel,
+	PauseButton,
+	RetryPanel,
+	XPLabel,
+	LeaderboardsButton,
+	GreyEffect,
+	ScratchEffect,
+	SettingsPanel,
+	Stash,
+	Darkness,
+	ActionButton,
+	StarIndicator,
+	Fog
+}

@@ -1,0 +1,10 @@
+public enum MissionFlowObjectiveType
+{
+	Kills,
+	Time,
+	Laps,
+	Cops,
+	OneRocketKills,
+	CashObtained,
+	Advance
+}

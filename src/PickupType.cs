@@ -1,0 +1,8 @@
+public enum PickupType
+{
+	None,
+	Money,
+	Special,
+	Travel,
+	Collectable
+}

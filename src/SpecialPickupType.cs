@@ -1,0 +1,7 @@
+public enum SpecialPickupType
+{
+	Rocket,
+	Landmine,
+	Grenade,
+	Bomb
+}

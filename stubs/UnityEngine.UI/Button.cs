@@ -1,0 +1,27 @@
+// Stand-in for UnityEngine.UI.Button: a click on an active, interactable button invokes onClick.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class Button : Selectable, IPointerClickHandler
+	{
+		[Serializable]
+		public class ButtonClickedEvent : UnityEvent { }
+
+		ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+
+		/// <summary>The host's click: does nothing when the button is inactive or not interactable.</summary>
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (eventData != null && eventData.button != PointerEventData.InputButton.Left)
+				return;
+			if (!IsActive() || !IsInteractable())
+				return;
+			m_OnClick.Invoke();
+		}
+	}
+}

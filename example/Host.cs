@@ -62,9 +62,21 @@ public static class Host
 		return true;
 	}
 
+	/// <summary>Active and not on a panel slid off the screen.</summary>
+	static bool OnScreen(GameObject g)
+	{
+		if (!g.activeInHierarchy) return false;
+		for (Transform t = g.transform; t != null; t = t.parent)
+		{
+			SlidingTransform panel = t.GetComponent<SlidingTransform>();
+			if (panel != null && !panel.isItIn) return false;
+		}
+		return true;
+	}
+
 	static GameObject Find(string name, Func<GameObject, bool> fits)
 	{
-		return Engine.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy && fits(g));
+		return Engine.Objects.FirstOrDefault(g => g.name == name && OnScreen(g) && fits(g));
 	}
 
 	/// <summary>A tap or a hold on a UI element: pointer over it, down, wait, up, click.</summary>
@@ -81,9 +93,11 @@ public static class Host
 		var data = new PointerEventData(events) { position = Input.mousePosition, pointerPress = target };
 		events.pointerOverObject = target;
 		Input.SetMouseButton(0, true);
+		Engine.Frame();
 		foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
 		Engine.Run(seconds);
 		Input.SetMouseButton(0, false);
+		Engine.Frame();
 		foreach (IPointerUpHandler h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
 		if (click)
 			foreach (IPointerClickHandler h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
@@ -142,13 +156,13 @@ public static class Host
 	/// <summary>The active texts, buttons and toggles, and the OnGUI buttons.</summary>
 	public static string Show()
 	{
-		var lines = Engine.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Component>()).Select(c =>
+		var lines = Engine.Objects.Where(OnScreen).SelectMany(g => g.GetComponents<Component>()).Select(c =>
 			c is Text t && t.enabled && t.text != "" ? "text " + t.name + ": " + t.text.Replace("\n", " / ")
 			: c is TextMesh m && m.text != "" ? "label " + m.name + ": " + m.text.Replace("\n", " / ")
 			: c is Toggle o ? "toggle " + o.name + (o.isOn ? " [on]" : " [off]") + (o.interactable ? "" : " (disabled)")
 			: c is Button b ? "button " + b.name + (b.interactable ? "" : " (disabled)")
 			: null).Where(s => s != null);
-		return string.Join("\n", lines.Concat(GUI.drawn.Select(d => "gui " + d)));
+		return string.Join("\n", lines.Concat(GUI.drawn.Select(d => "gui " + d.Replace("\n", " / "))));
 	}
 
 	/// <summary>State, cash, track, car, lane, laps, time, cops and the current objective.</summary>
@@ -165,6 +179,6 @@ public static class Host
 			car ? car.actualCar.characterID : "-",
 			Mathf.RoundToInt(game.car.lanePhaseTarget * (game.laneCount - 1)) + 1,
 			game.laps, game.gameTime, game.ghosts.Count(g => g && g.running && !g.crashed),
-			objective ? objective.name + " " + objective.currentProgress : "-");
+			objective ? objective.text + " " + (objective.currentProgress + objective.totalProgress) + "/" + objective.requirement : "-");
 	}
 }

@@ -17,8 +17,7 @@ public static class Kit
 		typeof(AudioListener), typeof(AudioHighPassFilter), typeof(SpriteRenderer), typeof(MeshRenderer),
 		typeof(ParticleSystem), typeof(Light), typeof(Rigidbody), typeof(Grayscale), typeof(NoiseAndScratches),
 		typeof(SlidingTransform), typeof(PulseScale), typeof(RandomSoundTrigger), typeof(RotateSprite),
-		typeof(RiggedWheel), typeof(TitleWheelSpin), typeof(MissionFlowIndicator), typeof(MoneyTicker),
-		typeof(Blitz), typeof(AspectRatioZoom),
+		typeof(RiggedWheel), typeof(TitleWheelSpin), typeof(MissionFlowIndicator),
 	};
 
 	public static GameObject Make(string name, Transform parent = null, bool active = true)
@@ -31,7 +30,9 @@ public static class Kit
 
 	public static T Add<T>(string name, Transform parent = null, bool active = true) where T : Component
 	{
-		return Fill(Make(name, parent, active).AddComponent<T>());
+		T c = Make(name, parent, active).AddComponent<T>();
+		if (c is AudioSource source) source.clip = Clip(name);
+		return Fill(c);
 	}
 
 	public static T Fill<T>(T c) where T : Component
@@ -44,21 +45,22 @@ public static class Kit
 			if (t == typeof(GameObject)) f.SetValue(c, Make(f.Name, c.transform));
 			else if (t == typeof(Transform)) f.SetValue(c, Make(f.Name, c.transform).transform);
 			else if (t == typeof(RectTransform)) f.SetValue(c, Make(f.Name, c.transform).AddComponent<RectTransform>());
-			else if (t == typeof(Material) || t == typeof(Sprite) || t == typeof(AudioClip))
-			{
-				var asset = (UnityEngine.Object)Activator.CreateInstance(t);
-				asset.name = f.Name;
-				f.SetValue(c, asset);
-			}
+			else if (t == typeof(Material)) f.SetValue(c, new Material { name = f.Name });
+			else if (t == typeof(Sprite)) f.SetValue(c, new Sprite { name = f.Name });
+			else if (t == typeof(AudioClip)) f.SetValue(c, Clip(f.Name));
 			else if (leaves.Contains(t))
 			{
 				Component leaf = Make(f.Name, c.transform).AddComponent(t);
 				f.SetValue(c, leaf);
+				if (leaf is AudioSource source) source.clip = Clip(f.Name);
 				Fill(leaf);
 			}
 		}
 		return c;
 	}
+
+	/// <summary>A silent clip of two seconds.</summary>
+	public static AudioClip Clip(string name) { return AudioClip.Create(name, 88200, 1, 44100, false); }
 
 	public static Button Button(string name, Transform parent, UnityAction onClick)
 	{

@@ -150,9 +150,14 @@ public class Persistence : MonoBehaviour
 
 	public static int CurrentTrackIndex
 	{
-		// Reads a per-car stored track index, not the "track name" key the setter writes; the
-		// fallback is the car's own trackIndex.
-		get { return Persistence.GetCarProperty(Persistence.CurrentCarID, "track index", WheelCarSelector.instance.wheelCars[Persistence.CurrentCarIndex].actualCar.trackIndex); }
+		// Reads the "track name" key the setter writes; with none saved, the car's stored track
+		// index, else the car's own trackIndex.
+		get
+		{
+			for (int i = 0; i < Game.instance.tracks.Length; i++)
+				if (Game.instance.tracks[i].trackID == CurrentTrackID) return i;
+			return Persistence.GetCarProperty(Persistence.CurrentCarID, "track index", WheelCarSelector.instance.wheelCars[Persistence.CurrentCarIndex].actualCar.trackIndex);
+		}
 		set
 		{
 			// Stores the track ID, not the index, so reordering Game.tracks does not change the

@@ -109,7 +109,7 @@ public static class Host
 	/// <summary>A click on a world object: its OnMouseDown, OnMouseUpAsButton and OnMouseOver.</summary>
 	static void Click(string name)
 	{
-		GameObject target = Find(name, g => true);
+		GameObject target = Engine.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		if (target == null)
 		{
 			Console.WriteLine("no active object named " + name);

@@ -64,7 +64,9 @@ public static partial class SceneBuilder
 		gui.actionTypeUnlockLevels = new int[actions.Length];
 		for (int i = 0; i < actions.Length; i++)
 		{
-			gui.actionTypeToggles[i] = Kit.Wire(Kit.Add<Toggle>(actions[i], gui.actionTypeSlidingTransform.transform), gui.TapActionTypeToggle);
+			Toggle toggle = Kit.Add<Toggle>(actions[i], gui.actionTypeSlidingTransform.transform);
+			toggle.isOn = i == 0;
+			gui.actionTypeToggles[i] = Kit.Wire(toggle, gui.TapActionTypeToggle);
 			gui.actionTypeLocks[i] = Kit.Make(actions[i] + " lock", gui.actionTypeToggles[i].transform);
 			gui.actionTypeUnlockLevels[i] = i / 2;
 		}

@@ -128,7 +128,7 @@ public static partial class SceneBuilder
 				wheel.elementSprites[e] = Kit.Make("Slot " + e, wheel.transform).AddComponent<SpriteRenderer>();
 				wheel.initialSpriteSequence[e] = faces[e % faces.Length];
 			}
-			wheel.winningSprites = new System.Collections.Generic.List<Sprite> { faces[2] };
+			wheel.winningSprites = new System.Collections.Generic.List<Sprite> { faces[2], faces[3] };
 			bribe.wheels[w] = wheel;
 			BribeStopButton stop = Kit.Make("Stop " + w, bribe.transform).AddComponent<BribeStopButton>();
 			stop.gameObject.AddComponent<MeshRenderer>();

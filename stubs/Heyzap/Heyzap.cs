@@ -2,7 +2,8 @@
 // downloaded: Fetch makes an ad available (a tag only labels the ad). Show on the next frames
 // tells the display listener "show", "audio_starting", "audio_finished", the result (incentivized
 // ads only: "incentivized_result_complete", the viewer watches to the end) and "hide"; the ad is
-// then used up until fetched again. Showing with none available reports "failed".
+// then used up until fetched again. Showing with none available reports "failed". Interstitials
+// are fetched by the SDK itself: at start and again after each one shown.
 using System;
 using UnityEngine;
 
@@ -18,6 +19,7 @@ namespace Heyzap
 		{
 			started = true;
 			Debug.Log("HeyzapAds.Start");
+			HZInterstitialAd.Fetch();
 		}
 	}
 
@@ -83,6 +85,8 @@ namespace Heyzap
 				if (incentivized)
 					Tell("incentivized_result_complete", tag);
 				Tell("hide", tag);
+				if (!incentivized)
+					Fetch(null);
 			});
 		}
 	}

@@ -15,7 +15,7 @@ namespace UnityEngine
 		public GameObject gameObject { get { return gameObjectValue; } }
 		public Transform transform { get { return gameObjectValue.transform; } }
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
-		public new string name { get { return gameObject.name; } set { gameObject.name = value; } }
+		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
 		public bool CompareTag(string t) { return gameObject.CompareTag(t); }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }

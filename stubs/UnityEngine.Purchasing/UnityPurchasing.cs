@@ -69,6 +69,12 @@ namespace UnityEngine.Purchasing
 			owned.Add(productId);
 		}
 
+		/// <summary>Test hook: the store owns nothing again.</summary>
+		public static void RevokeAllForTest()
+		{
+			owned.Clear();
+		}
+
 		internal static bool IsOwned(string productId) { return owned.Contains(productId); }
 
 		class Store : IStoreController, IExtensionProvider, IAppleExtensions

@@ -53,6 +53,7 @@ public static partial class SceneBuilder
 			v.actionTriggerThreshold = 0.25f;
 			v.unlockedTracks = new bool[trackIDs.Length];
 			v.itemHolder = Kit.Make("Item holder", v.transform).transform;
+			v.itemHolder.localPosition = new Vector3(0, 1, -3);
 			v.hornClip = AudioClip.Create("Horn " + carIDs[i], 44100, 1, 44100, false);
 			if (i == 1)
 			{

@@ -7,29 +7,18 @@ using System.Collections.Generic;
 /// </summary>
 public class Item : MonoBehaviour
 {
-	public float armDelay = 0.5f;
-
-	bool consumed;
-	float armedTime;
-
 	/// <summary>
-	/// Called when dropped. The player's own car, which drops it where it is, can't set it off
-	/// until armDelay has passed; cops can at once.
+	/// Called when dropped: it falls onto the road, where it lies until a car runs into it.
 	/// </summary>
 	public void Init()
 	{
-		consumed = false;
-		armedTime = Time.time + armDelay;
+		Vector3 position = transform.position;
+		position.y = 0;
+		transform.position = position;
 	}
 
 	public void Consume(bool byPlayer)
 	{
-		if (consumed || (byPlayer && Time.time < armedTime))
-		{
-			return;
-		}
-		consumed = true;
-
 		Game game = Game.instance;
 		Game.PlayExplosionEffect(transform.position);
 
@@ -37,7 +26,7 @@ public class Item : MonoBehaviour
 		List<Ghost> victims = new List<Ghost>();
 		foreach (Ghost ghost in game.ghosts)
 		{
-			if (ghost && Vector3.Distance(ghost.transform.position, transform.position) <= game.rocketSplashRadius)
+			if (Vector3.Distance(ghost.transform.position, transform.position) <= game.rocketSplashRadius)
 			{
 				victims.Add(ghost);
 			}

@@ -13,7 +13,7 @@ public static class Host
 	public static void Start()
 	{
 		Engine.Start(SceneBuilder.Build);
-		Engine.Run(0.5f);
+		Engine.Run(1);
 	}
 
 	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
@@ -109,7 +109,7 @@ public static class Host
 	/// <summary>A click on a world object: its OnMouseDown, OnMouseUpAsButton and OnMouseOver.</summary>
 	static void Click(string name)
 	{
-		GameObject target = Engine.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+		GameObject target = Engine.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy && (g.transform.parent == null || OnScreen(g.transform.parent.gameObject)));
 		if (target == null)
 		{
 			Console.WriteLine("no active object named " + name);

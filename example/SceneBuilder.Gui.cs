@@ -1,11 +1,20 @@
 // The scene's interface: GUIController's panels, buttons and toggles, wired to the handlers the
 // scripts offer, as the scene file's button events would be.
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static partial class SceneBuilder
 {
+	/// <summary>A world stage that slides in with the given state's panels.</summary>
+	static Transform Stage(string name, ref SlidingTransform[] statePanels)
+	{
+		SlidingTransform stage = Kit.Add<SlidingTransform>(name);
+		statePanels = new List<SlidingTransform>(statePanels) { stage }.ToArray();
+		return stage.transform;
+	}
+
 	static SlidingTransform Panel(string name, Transform parent = null, bool isIn = false)
 	{
 		SlidingTransform panel = Kit.Add<SlidingTransform>(name, parent == null ? gui.transform : parent);
@@ -72,10 +81,10 @@ public static partial class SceneBuilder
 		}
 
 		SlidingTransform gameOver = Panel("Game over panel");
-		gui.payCashContinueSlidingTransform = Panel("Pay cash slider", gameOver.transform, true);
+		gui.payCashContinueSlidingTransform = Panel("Pay cash slider", gameOver.transform);
 		gui.payCashContinueButton = Kit.Button("Pay cash to continue", gui.payCashContinueSlidingTransform.transform, () => Advertising.instance.TapContinueForCash());
 		gui.payCashContinueText = Kit.Add<Text>("Continue price", gui.payCashContinueButton.transform);
-		gui.gameOverSlidingTransforms = new[] { gameOver, gui.payCashContinueSlidingTransform };
+		gui.gameOverSlidingTransforms = new[] { gameOver };
 		gui.watchAdContinueSlidingTransform = Panel("Watch ad slider");
 		Kit.Button("Watch ad to continue", gui.watchAdContinueSlidingTransform.transform, () => Advertising.instance.TapWatchAdToContinue());
 		gui.gameOverTapButton = Kit.Button("Tap to continue", gui.transform, game.HandleTapAfterGameOver).gameObject;
@@ -141,7 +150,6 @@ public static partial class SceneBuilder
 		gui.payCashUnlockLevelButton = unlockButtons[0];
 
 		Kit.Fill(gui);
-		gui.mainMenu.AddComponent<MainMenuGyro>();
 		BuildTrackSelection();
 	}
 
@@ -152,10 +160,12 @@ public static partial class SceneBuilder
 		selection.gui = gui;
 		Kit.Fill(selection);
 		gui.trackSelectionManager = selection;
-		Kit.Make("Prev arrow", selection.transform).AddComponent<TrackSelectionButton>().prev = true;
-		Kit.Make("Next arrow", selection.transform).AddComponent<TrackSelectionButton>();
+		// The 3D menu objects stand on a stage that is in while the main menu is.
+		Transform stage = Stage("Menu stage", ref gui.menuSlidingTransforms);
+		Kit.Make("Prev arrow", stage).AddComponent<TrackSelectionButton>().prev = true;
+		Kit.Make("Next arrow", stage).AddComponent<TrackSelectionButton>();
 		foreach (TrackSelectionButton arrow in selection.GetComponentsInChildren<TrackSelectionButton>()) arrow.manager = selection;
-		Kit.Make("Title", selection.transform).AddComponent<MenuTitleTapToStart>();
-		Kit.Make("TV", selection.transform).AddComponent<TVScreen>();
+		Kit.Make("Title", stage).AddComponent<MenuTitleTapToStart>();
+		Kit.Make("TV", stage).AddComponent<TVScreen>();
 	}
 }

@@ -7,7 +7,7 @@ public static partial class SceneBuilder
 {
 	static void BuildWheel()
 	{
-		WheelCarSelector selector = Kit.Make("Car wheel").AddComponent<WheelCarSelector>();
+		WheelCarSelector selector = Kit.Make("Car wheel", Stage("Wheel stage", ref gui.carSelectionSlidingTransforms)).AddComponent<WheelCarSelector>();
 		selector.pivotRotationSpeed = 360;
 		selector.swipeSpeedMultiplier = 360;
 		selector.maximumSwipeSpeed = 30;
@@ -108,7 +108,7 @@ public static partial class SceneBuilder
 		gacha.defaultItem = gacha.regularItems[0];
 
 		// The bribe slot machine: three wheels, each stopped by its own button.
-		BribeMachine bribe = Kit.Make("Bribe machine").AddComponent<BribeMachine>();
+		BribeMachine bribe = Kit.Make("Bribe machine", Stage("Bribe stage", ref gui.bribeSlidingTransforms)).AddComponent<BribeMachine>();
 		bribe.initialSpeed = 1;
 		bribe.speedIncreaseRate = 0.1f;
 		bribe.maxSpeed = 3;

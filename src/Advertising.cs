@@ -122,6 +122,7 @@ public class Advertising : MonoBehaviour
 
 		//Continue with cash
 		wasSlidIn = gui.payCashContinueSlidingTransform.isItIn;
+		gui.payCashContinueSlidingTransform.isItIn = gameState == GameStates.GameOver && shouldAllowContinue;
 		if(!wasSlidIn && gui.payCashContinueSlidingTransform.isItIn || PurchaseHelper.instance.newCashObtained)
 		{
 			InitCashContinue();

@@ -164,7 +164,7 @@ public static partial class SceneBuilder
 		Transform stage = Stage("Menu stage", ref gui.menuSlidingTransforms);
 		Kit.Make("Prev arrow", stage).AddComponent<TrackSelectionButton>().prev = true;
 		Kit.Make("Next arrow", stage).AddComponent<TrackSelectionButton>();
-		foreach (TrackSelectionButton arrow in selection.GetComponentsInChildren<TrackSelectionButton>()) arrow.manager = selection;
+		foreach (TrackSelectionButton arrow in stage.GetComponentsInChildren<TrackSelectionButton>()) arrow.manager = selection;
 		Kit.Make("Title", stage).AddComponent<MenuTitleTapToStart>();
 		Kit.Make("TV", stage).AddComponent<TVScreen>();
 	}

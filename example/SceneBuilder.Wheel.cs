@@ -19,7 +19,7 @@ public static partial class SceneBuilder
 		selector.wheelArrowBumpDegrees = 10;
 		Transform panel = gui.carSelectionSlidingTransforms[0].transform;
 		selector.goButton = Kit.Button("GO", panel, selector.TapGO);
-		selector.goButton.gameObject.AddComponent<FlashButtonColor>();
+		selector.goButton.gameObject.AddComponent<FlashButtonColor>().flashColor = Color.green;
 		selector.buyButton = Kit.Button("Buy", panel, selector.TapBuy);
 		selector.rentButton = Kit.Button("Rent", panel, selector.TapRent);
 		selector.fixButton = Kit.Button("Fix", panel, selector.TapFix);
@@ -61,6 +61,7 @@ public static partial class SceneBuilder
 				paint.paintTarget = v.gameObject.AddComponent<MeshRenderer>();
 				paint.paintTarget.sharedMaterials = new[] { new Material { name = "Body" } };
 				paint.replacements = new[] { new Material { name = "Flames" } };
+				paint.replaceAllMaterialsWithIndex = 0;
 			}
 
 			WheelCar w = Kit.Make("Wheel car " + carIDs[i], selector.pivot).AddComponent<WheelCar>();

@@ -67,7 +67,13 @@ public static partial class SceneBuilder
 		game.marker = Kit.Make("Marker").transform;
 		game.lightRigs = new[] { Kit.Make("Day lights"), Kit.Make("Night lights") };
 		game.lightRigs[1].tag = "Use Headlights";
-		Kit.Add<LightFlicker>("Flickering light", game.lightRigs[1].transform).gameObject.AddComponent<Light>();
+		LightFlicker flicker = Kit.Add<LightFlicker>("Flickering light", game.lightRigs[1].transform);
+		flicker.gameObject.AddComponent<Light>();
+		flicker.minIntensity = 0.2f;
+		flicker.maxIntensity = 0.8f;
+		flicker.minInterval = 0.05f;
+		flicker.maxInterval = 0.3f;
+		flicker.intensityDampen = 5;
 
 		game.sound = Kit.Add<SoundController>("Sound");
 		game.music = Kit.Add<AudioSource>("Music", game.sound.transform);
@@ -105,7 +111,7 @@ public static partial class SceneBuilder
 		pickups.pickups = new[] { money, rocket, grenade, collectable }.Concat(travel);
 
 		Item grenadeItem = Kit.Make("Grenade", null, false).AddComponent<Item>();
-		Sphere(grenadeItem.gameObject, 0.5f, false, "Item");
+		Sphere(grenadeItem.gameObject, 0.25f, false, "Item");
 		grenade.specialItemToThrow = grenadeItem;
 
 		// The exit opens once the track's tickets are collected; it spans every lane.
@@ -192,8 +198,9 @@ public static partial class SceneBuilder
 		Pickup p = Kit.Make(name, pickups.transform, false).AddComponent<Pickup>();
 		p.type = type;
 		p.minArenaLaps = 0;
-		// The pickup floats 3 units up (Pickups.SpawnNewPickup); its contact reaches the road.
-		Sphere(p.gameObject, 0.5f, false, "Pickup").center = new Vector3(0, -3, 0);
+		// The pickup floats 3 units up (Pickups.SpawnNewPickup); its contact reaches the road, and
+		// only its own lane (lanes are half a unit apart, the car's contact is 0.2).
+		Sphere(p.gameObject, 0.25f, false, "Pickup").center = new Vector3(0, -3, 0);
 		if (setUp != null) setUp(p);
 		return p;
 	}

@@ -165,6 +165,7 @@ public class GUIController : MonoBehaviour
         rewindButtonFaceInitialColor = rewindButtonFace.color;
 
         watchAdContinueSlidingTransform.gameObject.SetActive(Game.IsFreeVersion());
+        UpdateActionTypePanel(false);
 	}
 
     void Update()

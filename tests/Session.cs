@@ -51,6 +51,26 @@ public sealed class Session : IDisposable
 		Do("tap GO", "key LeftArrow");
 	}
 
+	/// <summary>Waits for the next pickup, steers into its lane and drives through it.</summary>
+	public string CatchPickup()
+	{
+		Pickups pickups = Game.pickupManager;
+		for (int i = 0; i < 100 && !pickups.IsPickupAvailable(); i++) Do("wait 0.1");
+		Assert.Equal(GameStates.Play, State);
+		Pickup pickup = pickups.currentPickup;
+		int lane = (int)Math.Round((pickup.transform.localPosition.x - 7) * 2) + 1;
+		Do("wait 0.3");
+		for (int i = 0; i < 5 && Lane() < lane; i++) Do("key RightArrow");
+		for (int i = 0; i < 5 && Lane() > lane; i++) Do("key LeftArrow");
+		for (int i = 0; i < 100 && pickups.IsPickupAvailable(); i++) Do("wait 0.1");
+		return pickup.name;
+	}
+
+	public int Lane()
+	{
+		return Mathf.RoundToInt(Game.car.lanePhaseTarget * (Game.laneCount - 1)) + 1;
+	}
+
 	public void Dispose()
 	{
 		Capture(() => Host.Execute("quit"));

@@ -162,6 +162,9 @@ public static class Host
 			: c is Toggle o ? "toggle " + o.name + (o.isOn ? " [on]" : " [off]") + (o.interactable ? "" : " (disabled)")
 			: c is Button b ? "button " + b.name + (b.interactable ? "" : " (disabled)")
 			: null).Where(s => s != null);
+		Pickups pickups = Game.instance ? Game.instance.pickupManager : null;
+		if (pickups && pickups.gameObject.activeInHierarchy && pickups.currentPickup)
+			lines = lines.Append("pickup " + pickups.currentPickup.name + " at the start line, lane " + (Mathf.RoundToInt((pickups.currentPickup.transform.localPosition.x - 7) * 2) + 1));
 		return string.Join("\n", lines.Concat(GUI.drawn.Select(d => "gui " + d.Replace("\n", " / "))));
 	}
 

@@ -20,10 +20,6 @@ public class ScoreDisplay : MonoBehaviour
 	public TextMesh bestLapsLabel;
 	public TextMesh bestCopsLabel;
 
-	int shownSeconds = -1;
-	int shownCops = -1;
-	int shownLaps = -1;
-
 	void Awake()
 	{
 		instance = this;
@@ -46,14 +42,6 @@ public class ScoreDisplay : MonoBehaviour
 			cops = game.ghosts != null ? game.ghosts.Count : 0;
 			laps = game.laps;
 		}
-
-		if (!forceUpdate && seconds == shownSeconds && cops == shownCops && laps == shownLaps)
-		{
-			return;
-		}
-		shownSeconds = seconds;
-		shownCops = cops;
-		shownLaps = laps;
 
 		if (timeLabel) timeLabel.text = Seconds2LCD(seconds);
 		if (lapsLabel) lapsLabel.text = Int2LCD(laps, 2);

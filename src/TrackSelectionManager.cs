@@ -109,7 +109,7 @@ public class TrackSelectionManager : MonoBehaviour {
 	}
 	
 	private void SaveCurrentTrackIndexIfUnlocked() {
-		Persistence.CurrentTrackIndex = game.trackIndex;
+		if( game.trackIndex <= Persistence.LVL ) Persistence.CurrentTrackIndex = game.trackIndex;
 	}
 	
 	/// <summary>

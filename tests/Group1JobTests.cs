@@ -20,7 +20,9 @@ public class Group1JobTests
 			Assert.Contains("button Unlock track", locked);
 			Assert.Contains("button Play (disabled)", locked);
 			Assert.StartsWith("[MainMenu]", Status(s.Do("click Title")));
-			Assert.Contains("track desert", s.Do("tap Prev track"));
+			Assert.StartsWith("[MainMenu] cash 3000 | track desert", Status(s.Do("click TV")));
+			Assert.StartsWith("[MainMenu] cash 3000 | track desert", Status(s.Do("tap Next track", "hold Action 0.1")));
+			Assert.Contains("track desert", s.Do("tap Next track", "tap Prev track"));
 			Assert.DoesNotContain("Unlock track", s.Do("show"));
 			Assert.Contains("track city", s.Do("drag 800 400 300 400"));
 			Assert.Contains("track desert", s.Do("drag 300 400 800 400"));

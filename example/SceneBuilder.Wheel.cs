@@ -49,7 +49,7 @@ public static partial class SceneBuilder
 			v.unlockedOnFinish = i == 3;
 			v.minXP = i == 1 ? 1 : 0;
 			v.speedMultiplier = 1 + 0.1f * i;
-			v.actionType = (CarActionType)(i * 2 % 7);
+			v.actionType = new[] { CarActionType.Turbo, CarActionType.SlowMotion, CarActionType.Rewind, CarActionType.Energize }[i];
 			v.actionTriggerThreshold = 0.25f;
 			v.unlockedTracks = new bool[trackIDs.Length];
 			v.itemHolder = Kit.Make("Item holder", v.transform).transform;

@@ -224,6 +224,7 @@ public class Advertising : MonoBehaviour
 		Persistence.LVL ++;
 		AnalyticsHelper.LogSpendCash("Unlock Track","LVL" + Persistence.LVL + " unlock",GetTrackUnlockPrice());
 		Game.instance.lvl = Persistence.LVL;
+		GUIController.instance.UpdateActionTypePanel(true);
 		TrackSelectionManager.instance.IncrementTrack(0, true);
 		Game.instance.blitz.Flash();
 		Game.instance.sound.click.Play();

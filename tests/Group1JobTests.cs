@@ -127,14 +127,22 @@ public class Group1JobTests
 			Assert.Contains("toggle Jump [off] (disabled)", s.Do("show"));
 			Assert.Contains("toggle TimeToughen [on]", s.Do("tap TimeToughen", "show"));
 			Assert.Equal(CarActionType.TimeToughen, Persistence.ActionType);
-			s.Do("tap Turbo");
+			string levelUp = s.Do("tap Menu", "tap Next track", "gui +$1000", "tap Unlock track", "tap Play", "show");
+			Assert.Contains("toggle Jump [off]\n", levelUp);
+			Assert.Contains("toggle Hover [on]\n", levelUp);
+			Assert.Contains("toggle Rewind [off] (disabled)", levelUp);
+			Assert.Equal(CarActionType.Hover, Persistence.ActionType);
+			s.Do("tap Turbo", "gui +$1000", "click Car muscle", "wait 1", "tap Buy");
 			s.Race();
 			s.Do("wait 1.5");
 			Assert.Equal(1f, Session.Game.actionPhase);
+			float time = Session.Game.gameTime;
 			s.Do("hold Action 2");
 			Assert.True(Session.Game.actionPhase < 0.5f);
+			Assert.True(Session.Game.gameTime - time < 1f);
 			s.Do("wait 1.5");
 			Assert.Equal(1f, Session.Game.actionPhase);
+			Assert.Equal(1f, UnityEngine.Time.timeScale);
 			s.Do("key UpArrow 2");
 			Assert.True(Session.Game.actionPhase < 0.5f);
 		}

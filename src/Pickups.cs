@@ -147,6 +147,16 @@ public class Pickups : MonoBehaviour
 		if(this.currentPickup != null)
 		{
 			Track currentTrack = game.tracks[game.trackIndex];
+			Mission mission = game.currentMission;
+			
+			for (int i=0; mission != null && i<mission.itemCondition.Length; ++i)
+			{
+				if (currentPickup == mission.itemCondition[i] && mission.itemsObtained[i] == false)
+				{
+					mission.itemsObtained[i] = true;
+					break;
+				}
+			}
 			
 			if (currentPickup.type == PickupType.Travel)
 			{

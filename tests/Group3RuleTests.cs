@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -68,6 +69,25 @@ public class Group3RuleTests
 			{
 				UnityPurchasing.RevokeAllForTest();
 			}
+		}
+	}
+
+	[Fact]
+	public void Mission_ItemConditionIsMetOnlyByConsumingThatPickup()
+	{
+		using (var s = new Session(2))
+		{
+			Mission mission = Engine.Objects.First(g => g.name == "Cop hunt").GetComponent<Mission>();
+			mission.lapCondition = 0;
+			mission.killCondition = 0;
+			mission.itemCondition = new[] { Session.Game.pickupManager.pickups[0] };
+			mission.itemsObtained = new bool[1];
+			mission.Begin();
+			s.Do("wait 0.2", "key LeftArrow", "wait 0.5");
+			Assert.False(mission.completed);
+			Assert.Equal("Money pickup", s.CatchPickup());
+			s.Do("wait 0.1");
+			Assert.True(mission.completed);
 		}
 	}
 }

@@ -1044,6 +1044,7 @@ public class Game : MonoBehaviour
 
 			car.courseProgress = frameNow.progress;
 			car.coursePhase = frameNow.phase;
+			car.previousPhase = car.coursePhase;
 			car.lanePhaseTarget = frameNow.lane;
 			car.lanePhase = frameNow.lane;
 			MoveBody (car.rb, car.lanePhase, car.coursePhase);

@@ -31,7 +31,9 @@ public class Group2JobTests
 			Assert.Contains("text Continue price: Pay 5OO$ to continue", screen);
 			Assert.Contains("button Watch ad to continue", screen);
 
+			int laps = Session.Game.laps;
 			Assert.Contains("[Play] cash 2500", s.Do("tap Pay cash to continue"));
+			Assert.Contains("laps " + laps + " |", s.Do("wait 1"));
 			WaitForGameOver(s);
 			string ad = s.Do("wait 0.5", "tap Watch ad to continue", "wait 0.5");
 			Assert.Contains("HZIncentivizedAd: showing an ad (tag ContinueAd)", ad);
@@ -104,8 +106,9 @@ public class Group2JobTests
 			s.Race();
 			Assert.Contains("[Pause]", s.Do("wait 4.5", "tap Pause"));
 			Assert.Contains("[Play]", s.Do("tap Tap to continue"));
-			s.Do("wait 0.5", "tap Pause");
+			s.Do("wait 1.1", "tap Pause");
 			float progress = Session.Game.car.courseProgress;
+			int laps = Session.Game.laps;
 			string settings = s.Do("hold Rewind 1", "show");
 			Assert.True(Session.Game.car.courseProgress < progress - 0.2f);
 			Assert.Equal(GameStates.Pause, Session.State);
@@ -113,6 +116,7 @@ public class Group2JobTests
 
 			settings = s.Do("tap Sound", "tap Music", "tap Flip", "tap Controls", "show");
 			Assert.Contains("text Controls label: Button", settings);
+			Assert.Contains("laps " + laps + " |", s.Do("tap Tap to continue", "wait 0.2"));
 			s.Restart();
 			settings = s.Do("tap Settings", "show");
 			Assert.Contains("toggle Sound [off]", settings);

@@ -105,7 +105,7 @@ public class Advertising : MonoBehaviour
 			gui.watchAdContinueSlidingTransform.gameObject.SetActive(newVal);
 
 		if(gui.payCashContinueSlidingTransform.gameObject.activeSelf != newVal)
-			gui.watchAdContinueSlidingTransform.gameObject.SetActive(newVal);
+			gui.payCashContinueSlidingTransform.gameObject.SetActive(newVal);
 
 		bool wasSlidIn =  gui.watchAdContinueSlidingTransform.isItIn;
 		// Slides in only after a crash, when continuing is allowed, an ad can be shown and time
@@ -252,7 +252,7 @@ public class Advertising : MonoBehaviour
 			}
 			else if(adType == AdType.CashAd)
 			{
-				Game.instance.ReceiveCash(500);
+				Game.instance.ReceiveCash(GetWatchAdCashReward());
 			}
 		}
 		// Runs for complete and incomplete results: the window closes, counters grow and a new ad

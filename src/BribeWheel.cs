@@ -88,7 +88,7 @@ public class BribeWheel : MonoBehaviour
 
 	float IndexToAngle(int i)
 	{
-		return -i * 360f / elementCount;
+		return (indexOffset - 1 - i) * 360f / elementCount;
 	}
 
 	int AngleToIndex(float a)

@@ -48,8 +48,8 @@ public class EveryplayHelper : MonoBehaviour
 			portraitThumbnail.gameObject.SetActive(isPortrait && shouldShow);
 			if(portraitThumbnail.gameObject.activeSelf)
 			{
-				// Portrait uses width/height as the height factor. At 1080x1920 that gives 100x56.
-				portraitThumbnail.sizeDelta = new Vector2(1, (float)Screen.width/(float)Screen.height) * replayThumbnailHeight;
+				// Portrait keeps the screen aspect at a fixed width. At 1080x1920 that gives 100x178.
+				portraitThumbnail.sizeDelta = new Vector2(1, (float)Screen.height/(float)Screen.width) * replayThumbnailHeight;
 			}
 		}
 	}

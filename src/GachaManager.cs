@@ -305,7 +305,7 @@ public class GachaManager : MonoBehaviour
 	/// The eligibility tests must stay in step with AwardFreeUnlock, otherwise Plant can choose a
 	/// car prize that awards nothing.
 	/// </summary>
-	bool NewCarGiftAvailable(bool forGood = true, int xpConcession = 1)
+	bool NewCarGiftAvailable(bool forGood = true, int xpConcession = 0)
 	{
 		for (int t = 0; t < WheelCarSelector.instance.wheelCars.Length; t++)
 		{
@@ -318,9 +318,8 @@ public class GachaManager : MonoBehaviour
 				!wheelCar.actualCar.unlockedOnFinish;
 			if (forGood)
 			{
-				// xpConcession lets a car one XP above the player count here. AwardFreeUnlock
-				// checks against the exact XP, so this can report a car that the award then can't
-				// find.
+				// xpConcession lets a car that many XP above the player count here. AwardFreeUnlock
+				// checks against the exact XP, so the default concedes none.
 				available &= (wheelCar.actualCar.minXP <= Game.instance.xp + xpConcession);
 			}
 			if (available)

@@ -277,7 +277,7 @@ public class Game : MonoBehaviour
 			wasPortrait = portrait;
 			UpdateAtmosphere ();
 		}
-		if (Input.GetKeyDown (KeyCode.R))
+		if (debug && Input.GetKeyDown (KeyCode.R))
 			Revive ();
 		if (testRevive)
 		{

@@ -89,8 +89,8 @@ public class ObjectiveIndicator : MonoBehaviour {
         if (currentObjective)
         {
             // In Play the vertical target stays fixed, so panels do not shuffle up while a race is
-            // running.
-            if (currentState != ObjectiveIndicatorState.Play)
+            // running; in BailedOut it stays at bottomY.
+            if (currentState != ObjectiveIndicatorState.Play && currentState != ObjectiveIndicatorState.BailedOut)
             {
                 CalculateTargetY();
             }

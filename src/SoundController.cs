@@ -76,7 +76,7 @@ public class SoundController : MonoBehaviour
 		// Speed changes under 0.001 per frame give no trigger; 0.003 gives 1.
 		float deltaTrigger = Mathf.Clamp01(Mathf.Abs(500 * deltaSpeed) - 0.5f);
 		// Decays by 1 per second, so a full screech fades in about one second.
-		screechAccumulator = Mathf.MoveTowards(Mathf.Clamp01(screechAccumulator), 0f, Time.deltaTime * 1f);
+		screechAccumulator = Mathf.MoveTowards(Mathf.Clamp01(screechAccumulator + deltaTrigger), 0f, Time.deltaTime * 1f);
 
 		float previousTireLoudness = tireLoop.volume;
 		float idleTireVolume = Mathf.Abs(game.car.speedBoostTarget - game.car.speedBoost) * 10f + Mathf.Max(0,(1f-game.car.speedBoost)) * 0.4f;

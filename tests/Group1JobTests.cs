@@ -107,6 +107,7 @@ public class Group1JobTests
 			s.Race();
 			s.Do("wait 1.5");
 			Assert.Equal(1, Lane(s.Do("key LeftArrow")));
+			Assert.True(Session.Game.sound.screechAccumulator > 0.5f);
 			Assert.Equal(2, Lane(s.Do("drag 400 400 440 400")));
 			Assert.Equal(3, Lane(s.Do("key RightArrow")));
 			Assert.Equal(2, Lane(s.Do("drag 600 400 560 400")));

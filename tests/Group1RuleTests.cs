@@ -12,13 +12,15 @@ public class Group1RuleTests
 			s.Race();
 			s.Do("wait 1.5");
 			Game game = Session.Game;
+			float screech = game.sound.screechAccumulator;
 			game.SwitchLane(-3f);
 			Assert.Equal(0f, game.car.lanePhaseTarget);
-			Assert.Equal(0.5f, game.sound.screechAccumulator);
+			Assert.Equal(Mathf.Clamp01(screech + 0.5f), game.sound.screechAccumulator);
 			s.Do("wait 1");
+			screech = game.sound.screechAccumulator;
 			game.SwitchLane(false);
 			Assert.Equal(0f, game.car.lanePhaseTarget);
-			Assert.Equal(0f, game.sound.screechAccumulator);
+			Assert.Equal(screech, game.sound.screechAccumulator);
 			game.SwitchLane(3f);
 			Assert.Equal(1f, game.car.lanePhaseTarget);
 			Assert.Contains("lane 5", s.Do("wait 0.5"));

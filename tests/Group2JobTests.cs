@@ -32,8 +32,10 @@ public class Group2JobTests
 			Assert.Contains("button Watch ad to continue", screen);
 
 			int laps = Session.Game.laps;
+			Assert.Contains("[GameOver]", s.Do("key R"));
 			Assert.Contains("[Play] cash 2500", s.Do("tap Pay cash to continue"));
 			Assert.Contains("laps " + laps + " |", s.Do("wait 1"));
+			Assert.False(GUIController.instance.payCashContinueSlidingTransform.gameObject.activeSelf);
 			WaitForGameOver(s);
 			string ad = s.Do("wait 0.5", "tap Watch ad to continue", "wait 0.5");
 			Assert.Contains("HZIncentivizedAd: showing an ad (tag ContinueAd)", ad);
@@ -155,6 +157,20 @@ public class Group2JobTests
 				s.Do("click Stop " + i % 3);
 				Assert.Contains(cash - Persistence.StashedCash, new[] { 0, 50 });
 				if (Persistence.StashedCash < cash) charges++;
+				if (Persistence.StashedCash < cash && charges == 1)
+				{
+					// The stopped wheel settles where its own angle reads the element it judged.
+					BribeWheel wheel = GUIController.instance.bribeMachine.wheels[i % 3];
+					int judged = wheel.currentIndex;
+					float speed = wheel.speed;
+					s.Do("wait 1");
+					wheel.speed = 0;
+					wheel.running = true;
+					s.Do("wait 0.02");
+					Assert.Equal(judged, wheel.currentIndex);
+					wheel.running = false;
+					wheel.speed = speed;
+				}
 				cash = Persistence.StashedCash;
 			}
 			Assert.Equal(GameStates.CarSelection, Session.State);
@@ -188,9 +204,9 @@ public class Group2JobTests
 			Assert.Contains("button Watch ad for cash", s.Do("tap Cash", "show"));
 			string watched = s.Do("tap Watch ad for cash", "wait 0.5");
 			Assert.Contains("HZIncentivizedAd: showing an ad (tag CashAd)", watched);
-			Assert.Contains("[CarSelection] cash 3500", watched);
+			Assert.Contains("[CarSelection] cash 3250", watched);
 			Assert.Equal(1, Persistence.CashAdsWatchedTotal);
-			Assert.Contains("[CarSelection] cash 4000", s.Do("tap Watch ad for cash", "wait 0.5"));
+			Assert.Contains("[CarSelection] cash 3500", s.Do("tap Watch ad for cash", "wait 0.5"));
 		}
 	}
 

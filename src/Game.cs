@@ -729,14 +729,14 @@ public class Game : MonoBehaviour
 		float usableVerticalSwipeFactor = verticalSwipeFactor * (flipped ? -1 : 1);
 		bool gotTapOnEitherSideOfCar = Input.GetMouseButton (0);
 		// Boost param booleans initialization
-		bool qryn_isDecelerating = false;
-		bool qryn_isAccelerating = gotTapOnEitherSideOfCar && usableVerticalSwipeFactor >= upperLimit;
+		bool isDecelerating = false;
+		bool isAccelerating = gotTapOnEitherSideOfCar && usableVerticalSwipeFactor >= upperLimit;
 
 
 
-		bool qryn_isLowJumping = false;
-		bool qryn_isHighJumping = false;
-		bool qryn_isDoingSomethingElse = gotTapOnEitherSideOfCar && usableVerticalSwipeFactor <= -upperLimit;
+		bool isLowJumping = false;
+		bool isSlowingTime = false;
+		bool isRewinding = gotTapOnEitherSideOfCar && usableVerticalSwipeFactor <= -upperLimit;
 
 		// Activate carAction / Boost
 		if (car.forcePower || actionButtonHeld)
@@ -744,43 +744,43 @@ public class Game : MonoBehaviour
 			if (!paused && reviveRewindFramesLeft == 0)
 			{
 				if (car.variation.actionType == CarActionType.Energize)
-					qryn_isDecelerating = true;
+					isDecelerating = true;
 				if (car.variation.actionType == CarActionType.Turbo)
-					qryn_isAccelerating = true;
+					isAccelerating = true;
 				if (car.variation.actionType == CarActionType.SlowMotion)
-					qryn_isHighJumping = true;
+					isSlowingTime = true;
 				if (car.variation.actionType == CarActionType.Rewind)
-					qryn_isDoingSomethingElse = true;
+					isRewinding = true;
 			}
 		}
 
 		if (GUIController.instance.rewindFromUI)
-			qryn_isDoingSomethingElse = true;
+			isRewinding = true;
 
-		if (qryn_isLowJumping)
+		if (isLowJumping)
 			car.speedBoostTarget = Mathf.Clamp (1 + Mathf.Max (0, actionPhase) * touchForce, 1.1f, 2.2f);
-		else if (qryn_isAccelerating)
+		else if (isAccelerating)
 			car.speedBoostTarget = 1 + Mathf.Max (0, actionPhase) * 1;
-		else if (qryn_isDecelerating)
+		else if (isDecelerating)
 			car.speedBoostTarget = Mathf.Clamp (1 - .5f * touchForce, .5f, .9f);
 		else
 			car.speedBoostTarget = 1;
 		car.speedBoost = Mathf.MoveTowards (car.speedBoost, car.speedBoostTarget, boostFollowTargetSpeed * deltaTime);
 		// Turbo multiplies the eased boost by touch pressure and clamps it to 1.1..2.9, so while
 		// accelerating the eased value is overwritten each step.
-		if (qryn_isAccelerating)
+		if (isAccelerating)
 			car.speedBoost = Mathf.Clamp (car.speedBoost * touchForce, 1.1f, 2.9f);
-		emissionModule.enabled = qryn_isAccelerating || qryn_isLowJumping;
+		emissionModule.enabled = isAccelerating || isLowJumping;
 		var rateMinMaxCurve = emissionModule.rate;
 		rateMinMaxCurve.constantMax = boostParticlesRate * Mathf.Max (0, actionPhase * touchForce);
 		rateMinMaxCurve.constantMin = rateMinMaxCurve.constantMax;
-		if (qryn_isHighJumping)
+		if (isSlowingTime)
 			car.slowMotionFactorTarget = Mathf.Clamp (1f - .75f * touchForce, 1/16f, .5f);
 		else
 			car.slowMotionFactorTarget = 1;
 		// Slow motion eases halfway each step. FixedUpdate copies it into Time.timeScale.
 		car.slowMotionFactor = Mathf.Lerp (car.slowMotionFactor, car.slowMotionFactorTarget, .5f);
-		if (qryn_isDoingSomethingElse) {
+		if (isRewinding) {
             // Rewind is refused while flying a rocket.
             rewinding = !IsPlayerFlyingARocket();
 		}

@@ -94,18 +94,18 @@ public class ObjectiveIndicator : MonoBehaviour {
             {
                 CalculateTargetY();
             }
-            Vector3 finalProgress = progressMeter.localScale;
-            float newValue = 0;
+            Vector3 meterScale = progressMeter.localScale;
+            float progress = 0;
             // The residual part carries progress over from earlier runs, so a meter can resume
             // partway. The ratio is clamped, so overshoot still reads as full. A required value of
             // zero leaves the meter empty rather than dividing by zero.
-            if (currentObjective.requiredValue != 0) newValue = Mathf.Clamp01((float)(currentObjective.currentlyAchievedValue + currentObjective.residualAchievedValue) / (float)currentObjective.requiredValue);
-            finalProgress.y = Mathf.Lerp(finalProgress.y, newValue, lerpFactorMeter);
-            progressMeter.localScale = finalProgress;
+            if (currentObjective.requiredValue != 0) progress = Mathf.Clamp01((float)(currentObjective.currentlyAchievedValue + currentObjective.residualAchievedValue) / (float)currentObjective.requiredValue);
+            meterScale.y = Mathf.Lerp(meterScale.y, progress, lerpFactorMeter);
+            progressMeter.localScale = meterScale;
 
             // The flash fires only once it has fully faded, so a meter that stays full flashes
             // again about once per decay period instead of being held lit.
-            if (newValue == 1 && meterFlashRemaining == 0)
+            if (progress == 1 && meterFlashRemaining == 0)
             {
                 // Flash the meter when we hit a completed state
                 meterFlashRemaining = 1;
@@ -135,9 +135,9 @@ public class ObjectiveIndicator : MonoBehaviour {
         requirementFlashRemaning = Mathf.Clamp01(requirementFlashRemaning - Time.deltaTime / requirementFlashDecayTime);
         if (requirementFlashRemaning > 0)
         {
-            Color request = Color.white;
-            request.a = requirementFlashRemaning;
-            requirementFlash.color = request;
+            Color flashColor = Color.white;
+            flashColor.a = requirementFlashRemaning;
+            requirementFlash.color = flashColor;
             requirementFlash.gameObject.SetActive(true);
         }
         else
@@ -148,9 +148,9 @@ public class ObjectiveIndicator : MonoBehaviour {
         failFlashRemaning = Mathf.Clamp01(failFlashRemaning - Time.deltaTime / failFlashDecayTime);
         if (failFlashRemaning > 0)
         {
-            Color request = Color.black;
-            request.a = failFlashRemaning;
-            failFlash.color = request;
+            Color flashColor = Color.black;
+            flashColor.a = failFlashRemaning;
+            failFlash.color = flashColor;
             failFlash.gameObject.SetActive(true);
         }
         else
@@ -161,9 +161,9 @@ public class ObjectiveIndicator : MonoBehaviour {
         meterFlashRemaining = Mathf.Clamp01(meterFlashRemaining - Time.deltaTime / meterFlashDecayTime);
         if (meterFlashRemaining > 0)
         {
-            Color request = Color.green;
-            request.a = meterFlashRemaining;
-            meterFlash.color = request;
+            Color flashColor = Color.green;
+            flashColor.a = meterFlashRemaining;
+            meterFlash.color = flashColor;
             meterFlash.gameObject.SetActive(true);
         }
         else

@@ -130,13 +130,13 @@ public class ObjectiveManager : MonoBehaviour {
             for (int i = 0; i < spaceInList; i++)
             {
                 // Add next objective to the list
-                for (int i2 = 0; i2 < starObjectives.Count; i2++)
+                for (int j = 0; j < starObjectives.Count; j++)
                 {
-                    if (!currentObjectives.Contains(starObjectives[i2]) && !solvedStarObjectives.Contains(starObjectives[i2]))
+                    if (!currentObjectives.Contains(starObjectives[j]) && !solvedStarObjectives.Contains(starObjectives[j]))
                     {
-                        starObjectives[i2].Prepare(clearResidualValues);
-                        currentObjectives.Add(starObjectives[i2]);
-                        starObjectives.RemoveAt(i2);
+                        starObjectives[j].Prepare(clearResidualValues);
+                        currentObjectives.Add(starObjectives[j]);
+                        starObjectives.RemoveAt(j);
                         break;
                     }
                 }
@@ -158,13 +158,13 @@ public class ObjectiveManager : MonoBehaviour {
             for (int i = 0; i < spaceInList; i++)
             {
                 // Add next objective to the list
-                for (int i2 = 0; i2 < availableObjectives.Count; i2++)
+                for (int j = 0; j < availableObjectives.Count; j++)
                 {
-                    if (!currentObjectives.Contains(availableObjectives[i2]))
+                    if (!currentObjectives.Contains(availableObjectives[j]))
                     {
-                        availableObjectives[i2].Prepare(clearResidualValues);
-                        currentObjectives.Add(availableObjectives[i2]);
-                        availableObjectives.RemoveAt(i2);
+                        availableObjectives[j].Prepare(clearResidualValues);
+                        currentObjectives.Add(availableObjectives[j]);
+                        availableObjectives.RemoveAt(j);
                         break;
                     }
                 }
@@ -451,33 +451,33 @@ public class ObjectiveManager : MonoBehaviour {
 
     // passthroughs to the matching indicator
 
-    public void SendObjectiveIndicatorToState(Objective type, ObjectiveIndicatorState state)
+    public void SendObjectiveIndicatorToState(Objective objective, ObjectiveIndicatorState state)
     {
         foreach (ObjectiveIndicator oi in objectiveIndicators)
         {
-            if (oi.currentObjective == type)
+            if (oi.currentObjective == objective)
             {
                 oi.GoToState(state);
             }
         }
     }
 
-    public void FlashRequirementsForObjective(Objective type)
+    public void FlashRequirementsForObjective(Objective objective)
     {
         foreach (ObjectiveIndicator oi in objectiveIndicators)
         {
-            if (oi.currentObjective == type)
+            if (oi.currentObjective == objective)
             {
                 oi.requirementFlashRemaning = 1;
             }
         }
     }
 
-    public void FlashFailureForObjective(Objective type)
+    public void FlashFailureForObjective(Objective objective)
     {
         foreach (ObjectiveIndicator oi in objectiveIndicators)
         {
-            if (oi.currentObjective == type)
+            if (oi.currentObjective == objective)
             {
                 // Starts at 0.125 instead of 1, giving a short, faint flash.
                 oi.failFlashRemaning = 0.125f;
@@ -485,11 +485,11 @@ public class ObjectiveManager : MonoBehaviour {
         }
     }
 
-    public void FlashMeterForObjective(Objective type)
+    public void FlashMeterForObjective(Objective objective)
     {
         foreach (ObjectiveIndicator oi in objectiveIndicators)
         {
-            if (oi.currentObjective == type)
+            if (oi.currentObjective == objective)
             {
                 oi.meterFlashRemaining = 1;
             }

@@ -100,12 +100,12 @@ public class Advertising : MonoBehaviour
 		adToContinueTimeRemaining = Mathf.Max(0, adToContinueTimeRemaining - Time.deltaTime * timeElapseMultiplier);
 
 		//Continue with watch ad button
-		bool newVal = gameState != GameStates.Play;
-		if(gui.watchAdContinueSlidingTransform.gameObject.activeSelf != newVal)
-			gui.watchAdContinueSlidingTransform.gameObject.SetActive(newVal);
+		bool continuePanelsActive = gameState != GameStates.Play;
+		if(gui.watchAdContinueSlidingTransform.gameObject.activeSelf != continuePanelsActive)
+			gui.watchAdContinueSlidingTransform.gameObject.SetActive(continuePanelsActive);
 
-		if(gui.payCashContinueSlidingTransform.gameObject.activeSelf != newVal)
-			gui.payCashContinueSlidingTransform.gameObject.SetActive(newVal);
+		if(gui.payCashContinueSlidingTransform.gameObject.activeSelf != continuePanelsActive)
+			gui.payCashContinueSlidingTransform.gameObject.SetActive(continuePanelsActive);
 
 		bool wasSlidIn =  gui.watchAdContinueSlidingTransform.isItIn;
 		// Slides in only after a crash, when continuing is allowed, an ad can be shown and time

@@ -91,7 +91,7 @@ public class BribeWheel : MonoBehaviour
 		return (indexOffset - 1 - i) * 360f / elementCount;
 	}
 
-	int AngleToIndex(float a)
+	int AngleToIndex(float angle)
 	{
 		float stride = 360f / elementCount;
 		// Adding elementCount * 2 keeps the value non-negative before %. With 12 elements at angle

@@ -134,27 +134,27 @@ public class Car : MonoBehaviour {
 		
 		if (!game.gameOver) {
 			// car sprite scaling
-			Vector3 temp = Vector3.one;
-			float phase = 3.0f;
+			Vector3 squash = Vector3.one;
+			float squashesPerLap = 3.0f;
 			// Squash cycles three times per lap: Repeat wraps coursePhase into [0, 1/3), and
 			// scaling by 2*PI*3 maps each third to one full cosine period (coursePhase 0.1 gives
-			// phase2 = 0.6*PI).
-			float phase2 = 2.0f * Mathf.PI * phase * Mathf.Repeat (coursePhase, 1 / phase);
-			float portion = Mathf.Abs (Mathf.Cos (phase2));
+			// squashPhase = 0.6*PI).
+			float squashPhase = 2.0f * Mathf.PI * squashesPerLap * Mathf.Repeat (coursePhase, 1 / squashesPerLap);
+			float portion = Mathf.Abs (Mathf.Cos (squashPhase));
 			// Cos near 1 gives 0.9 and near 0 gives 1.1, so the height swings between 0.9 and 1.1
 			// of scale, twice per cosine period.
 			float scaleFactor = Mathf.Lerp (1.1f, 0.9f, portion);
-			temp.y *= scaleFactor;
+			squash.y *= scaleFactor;
 			// Dividing x and z by sqrt(scaleFactor) keeps volume roughly constant: a y stretch of
 			// 1.1 narrows x and z by about 0.953 each.
-			float invScaleFactor1 = 1.0f / Mathf.Sqrt (scaleFactor);
-			float portion2 = Mathf.Abs (Mathf.Sin (phase2 / 2.0f));
-			float scaleFactor2 = Mathf.Lerp (1.05f, 0.95f, portion2);
-			// scaleFactor2 multiplies x and divides z, so width and length trade off against each
+			float invScaleFactor = 1.0f / Mathf.Sqrt (scaleFactor);
+			float widthPortion = Mathf.Abs (Mathf.Sin (squashPhase / 2.0f));
+			float widthFactor = Mathf.Lerp (1.05f, 0.95f, widthPortion);
+			// widthFactor multiplies x and divides z, so width and length trade off against each
 			// other without changing their product.
-			temp.x *= invScaleFactor1 * scaleFactor2;
-			temp.z *= invScaleFactor1 / scaleFactor2;
-			transform.localScale = temp * scale;
+			squash.x *= invScaleFactor * widthFactor;
+			squash.z *= invScaleFactor / widthFactor;
+			transform.localScale = squash * scale;
 		}
 		// The listener follows the car every frame, including after game over when the scaling is
 		// skipped.

@@ -150,9 +150,9 @@ public class CharacterCarousel : MonoBehaviour
 		UpdateGUI();
 		// Starts the slider at -1 so that Update eases it in from there.
 		sliderPosition = -1;
-		Vector3 position2 = slider.localPosition;
-		position2.x = sliderPosition;
-		slider.localPosition = position2;
+		Vector3 sliderLocalPosition = slider.localPosition;
+		sliderLocalPosition.x = sliderPosition;
+		slider.localPosition = sliderLocalPosition;
 
 	}
 	

@@ -391,15 +391,15 @@ public class GUIController : MonoBehaviour
         // On a level change, the action type whose unlock level equals the new level is
         // auto-selected; if several match, the last index wins.
         if (levelHasChanged) {
-            int autchoLevel = -1;
+            int autoChosenIndex = -1;
             for (int i = 0; i < actionTypeUnlockLevels.Length; i++) {
                 if (lvl == actionTypeUnlockLevels[i]) {
-                    autchoLevel = i;
+                    autoChosenIndex = i;
                 }
             }
 
-            if (autchoLevel != -1) {
-                game.car.SetActionType((CarActionType)autchoLevel);
+            if (autoChosenIndex != -1) {
+                game.car.SetActionType((CarActionType)autoChosenIndex);
             }
 
             // Recurses once with false to refresh the toggles after any auto-selection.

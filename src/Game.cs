@@ -935,9 +935,9 @@ public class Game : MonoBehaviour
 			float hoverOffset = car.hoverPhase * car.hoverHeight;
 			// The car's y is forced to 0 every step. jumpOffset and hoverOffset are computed but
 			// not applied here.
-			Vector3 anyPosition = car.transform.position;
-			anyPosition.y = 0;
-			car.transform.position = anyPosition;
+			Vector3 carPosition = car.transform.position;
+			carPosition.y = 0;
+			car.transform.position = carPosition;
 		}
 		// The spinner shrinks in during the final 0.25 of special progress. (1 - r/0.25)^4 gives,
 		// at r 0.125, 0.0625, so the scale is 0.94 and the height is 0.25.
@@ -1022,7 +1022,7 @@ public class Game : MonoBehaviour
 	void GameRewind (float deltaTime)
 	{
 		int minFrameIndex = 0;
-		int naughtyGhostIndex = -1;
+		int earliestGhostIndex = -1;
 		for (int i = 0; i < ghosts.Count; i++)
 			if (ghosts[i].running)
 			{
@@ -1031,7 +1031,7 @@ public class Game : MonoBehaviour
 				if (ghosts[i].frameIndex < minFrameIndex || minFrameIndex == 0)
 				{
 					minFrameIndex = ghosts[i].frameIndex;
-					naughtyGhostIndex = i;
+					earliestGhostIndex = i;
 				}
 			}
 		if (RewindAllowed ())
@@ -1061,7 +1061,7 @@ public class Game : MonoBehaviour
 		// The check is exact equality, so the ghost is removed only on the step its index reaches
 		// 8.
 		if (minFrameIndex == 8)
-			KillGhost (naughtyGhostIndex);
+			KillGhost (earliestGhostIndex);
 
 		BoostUpdate (deltaTime);
 		CameraUpdate (deltaTime);
@@ -1264,24 +1264,24 @@ public class Game : MonoBehaviour
 	/// Rigidbody are written so physics and rendering agree this step. lerpFactor is not used here.
 	/// height is applied only when above -1, so the default -1 keeps the current y.
 	/// </summary>
-	void MoveBody (Rigidbody r, float lane, float phase, float lerpFactor = BODY_LERP_FACTOR, float height = -1)
+	void MoveBody (Rigidbody body, float lane, float phase, float lerpFactor = BODY_LERP_FACTOR, float height = -1)
 	{
-		float ro = phase * Mathf.PI * 2 + vehicleAngleOffset * Mathf.Deg2Rad + Mathf.PI * 2;
+		float angle = phase * Mathf.PI * 2 + vehicleAngleOffset * Mathf.Deg2Rad + Mathf.PI * 2;
 		float radius = GetLaneRadius (lane);
-		Vector3 moveTarget = r.transform.position;
-		moveTarget.x = radius * Mathf.Cos (ro);
-		moveTarget.z = radius * Mathf.Sin (ro);
+		Vector3 moveTarget = body.transform.position;
+		moveTarget.x = radius * Mathf.Cos (angle);
+		moveTarget.z = radius * Mathf.Sin (angle);
 		if (height > -1)
 			moveTarget.y = height;
 
-		r.transform.position = moveTarget;
-		r.position = moveTarget;
+		body.transform.position = moveTarget;
+		body.position = moveTarget;
 		Vector3 eulerTarget = Vector3.zero;
 		// Yaw is the negated polar angle, so the body faces along the circle; e.g. phase 0.25 with
-		// a 180° offset gives ro = 3π/2 + 2π and a yaw of -630°.
-		eulerTarget.y = -ro * Mathf.Rad2Deg;
-		r.rotation = Quaternion.Euler (eulerTarget);
-		r.transform.eulerAngles = eulerTarget;
+		// a 180° offset gives angle = 3π/2 + 2π and a yaw of -630°.
+		eulerTarget.y = -angle * Mathf.Rad2Deg;
+		body.rotation = Quaternion.Euler (eulerTarget);
+		body.transform.eulerAngles = eulerTarget;
 	}
 
 	/// <summary>
@@ -1307,9 +1307,9 @@ public class Game : MonoBehaviour
 			MoveBody (ghost.rb, ghost.lane, frame.phase + phaseOffset, 1f, frame.height);
 			ghost.transform.Rotate (0f, frame.turningRotation, 0f);
 			ghost.progress = frame.progress;
-			Vector3 anyPosition = ghost.rb.position;
-			anyPosition.y = frame.height;
-			ghost.rb.MovePosition (anyPosition);
+			Vector3 ghostPosition = ghost.rb.position;
+			ghostPosition.y = frame.height;
+			ghost.rb.MovePosition (ghostPosition);
 		}
 		else
 		{
@@ -1371,9 +1371,9 @@ public class Game : MonoBehaviour
 				MissionFlowManager.instance.currentObjective.Revert ();
 			// Restart clears preGameCrashes, so the incremented count is taken first and restored
 			// after the call.
-			int preGameCrashes2 = preGameCrashes + 1;
+			int newPreGameCrashes = preGameCrashes + 1;
 			Restart (true, true);
-			preGameCrashes = preGameCrashes2;
+			preGameCrashes = newPreGameCrashes;
 			crashSound.Play ();
 		}
 	}
@@ -1753,39 +1753,39 @@ public class Game : MonoBehaviour
 		}
 		// On the mouse path, "thirds" are split at 37.5 % and 62.5 %, so the middle zone is
 		// narrower than for touches.
-		bool m_eventPass = held && Input.GetMouseButton (0) || !held && Input.GetMouseButtonDown (0);
-		bool m_positionPass = false;
-		float _33 = Screen.width * .375f;
-		float _66 = Screen.width * 0.625f;
+		bool mouseEventPass = held && Input.GetMouseButton (0) || !held && Input.GetMouseButtonDown (0);
+		bool mousePositionPass = false;
+		float leftThirdEdge = Screen.width * .375f;
+		float rightThirdEdge = Screen.width * 0.625f;
 		switch (touchPosition)
 		{
 		case TouchPosition.LeftHalf:
 			{
-				m_positionPass = Input.mousePosition.x < Screen.width / 2;
+				mousePositionPass = Input.mousePosition.x < Screen.width / 2;
 				break;
 			}
 		case TouchPosition.RightHalf:
 			{
-				m_positionPass = Input.mousePosition.x >= Screen.width / 2;
+				mousePositionPass = Input.mousePosition.x >= Screen.width / 2;
 				break;
 			}
 		case TouchPosition.LeftThird:
 			{
-				m_positionPass = Input.mousePosition.x <= _33;
+				mousePositionPass = Input.mousePosition.x <= leftThirdEdge;
 				break;
 			}
 		case TouchPosition.MiddleThird:
 			{
-				m_positionPass = Input.mousePosition.x > _33 && Input.mousePosition.x < _66;
+				mousePositionPass = Input.mousePosition.x > leftThirdEdge && Input.mousePosition.x < rightThirdEdge;
 				break;
 			}
 		case TouchPosition.RightThird:
 			{
-				m_positionPass = Input.mousePosition.x >= _66;
+				mousePositionPass = Input.mousePosition.x >= rightThirdEdge;
 				break;
 			}
 		}
-		if (m_positionPass && m_eventPass)
+		if (mousePositionPass && mouseEventPass)
 			return true;
 		// Arrow keys stand in for the screen zones. Down maps to the middle.
 		switch (touchPosition)

@@ -59,7 +59,7 @@ public class Ghost : MonoBehaviour {
 	/// <summary>
 	/// Per-car offset in 0..254 so the sirens and signals of different cars do not flash in step.
 	/// </summary>
-	int randomSecret;
+	int flashFrameOffset;
 
 	[Header ("Fade Out on Crash")]
 	public GameObject responsibleSign;
@@ -68,7 +68,7 @@ public class Ghost : MonoBehaviour {
 
 	void Awake () {
 		materials = signalMesh.sharedMaterials;
-		randomSecret = Random.Range (0, 255);
+		flashFrameOffset = Random.Range (0, 255);
 	}
 
 	void Update () {
@@ -78,13 +78,13 @@ public class Ghost : MonoBehaviour {
 			// The squash uses progress in 0..1/3; y scales between 1.1 and 0.9, and x and z are
 			// corrected by 1/sqrt of that so the volume stays about the same.
 			float shakeSlowPhase      = Mathf.PingPong (progress, 1f / shakeMultiplier);
-			float shakeMiddlePhase = Mathf.Lerp (1.1f, 0.9f, shakeSlowPhase);
-			combinedScale.y *= shakeMiddlePhase;
-			float scaleCorrection  = 1 / Mathf.Sqrt (shakeMiddlePhase);
+			float heightFactor = Mathf.Lerp (1.1f, 0.9f, shakeSlowPhase);
+			combinedScale.y *= heightFactor;
+			float scaleCorrection  = 1 / Mathf.Sqrt (heightFactor);
 			float shakeFastPhase      = Mathf.Abs (Mathf.Sin (shakeSlowPhase / 2));
-			float shakeWeirdPhase = Mathf.Lerp (1.05f, 0.95f, shakeFastPhase);
-			combinedScale.x *= scaleCorrection * shakeWeirdPhase;
-			combinedScale.z *= scaleCorrection / shakeWeirdPhase;
+			float widthFactor = Mathf.Lerp (1.05f, 0.95f, shakeFastPhase);
+			combinedScale.x *= scaleCorrection * widthFactor;
+			combinedScale.z *= scaleCorrection / widthFactor;
 		}
 		transform.localScale = combinedScale * game.car.scale;
 
@@ -113,14 +113,14 @@ public class Ghost : MonoBehaviour {
 		lane = laneTarget;
 		signalBrake = currentFrame.speedBoost < 1 || !running;
 		// flash1 toggles every 10 frames, flash2 every 5, both shifted by the random offset.
-		bool flash1 = (Time.frameCount + randomSecret) % 20 < 10;
-		bool flash2 = (Time.frameCount + randomSecret) % 10 < 5;
+		bool flash1 = (Time.frameCount + flashFrameOffset) % 20 < 10;
+		bool flash2 = (Time.frameCount + flashFrameOffset) % 10 < 5;
 		if (!game.rewinding) {
-			float bendAngle = game.recording[nextLaneSwitchFrameIndex].progress -
+			float bendDistance = game.recording[nextLaneSwitchFrameIndex].progress -
 												game.recording[     frameIndex ].progress;
 			// A turn signal lights only when the next lane switch is less than 0.25 of progress
 			// ahead.
-			bool bendAhead = bendAngle < 0.25f;
+			bool bendAhead = bendDistance < 0.25f;
 			float bendDirection = game.recording[nextLaneSwitchFrameIndex].lane -
 														game.recording[     frameIndex ].lane;
 			signalLeft  = flash2 && (bendAhead && bendDirection >  0.01f || crashed || (!running && !alert));

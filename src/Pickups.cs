@@ -53,12 +53,12 @@ public class Pickups : MonoBehaviour
 		}
 		else if (game.currentMission != null)
 		{
-			Pickup n = game.currentMission.ruleset.GetNewPickup(laps);
-			if (n != null)
+			Pickup missionPickup = game.currentMission.ruleset.GetNewPickup(laps);
+			if (missionPickup != null)
 			{
 				// A mission ruleset returning null leaves no pickup, without falling back to the
 				// general list.
-				SetPickup(n);
+				SetPickup(missionPickup);
 			}
 		}
 		else

@@ -120,8 +120,8 @@ public class TrackSelectionManager : MonoBehaviour {
 		int solveCount = 0;
 		for( int i = 0; i < WheelCarSelector.instance.wheelCars.Length; i ++ ) {
 			CarVariation car = WheelCarSelector.instance.wheelCars[i].actualCar;
-			int trackIndex2 = ( trackIndex + 1 ) % car.unlockedTracks.Length;
-			if( car.unlockedTracks[trackIndex] && car.unlockedTracks[trackIndex2])
+			int nextTrackIndex = ( trackIndex + 1 ) % car.unlockedTracks.Length;
+			if( car.unlockedTracks[trackIndex] && car.unlockedTracks[nextTrackIndex])
 				solveCount ++;
 		}
 		return solveCount;

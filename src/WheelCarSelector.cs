@@ -172,25 +172,25 @@ public class WheelCarSelector : MonoBehaviour {
 			// blink in unison.
 			bool blink = ( Mathf.Repeat( Time.time + ( i * 0.02f ), 0.25f ) > 0.125f );
 			
-			WheelCar carWheel = wheelCars[ i ];
+			WheelCar wheelCar = wheelCars[ i ];
 			
-			bool playable = carWheel.IsPlayable();
+			bool playable = wheelCar.IsPlayable();
 			
 			// Layer 21 is the default; selected or playable cars use 15, and crashed cars
 			// alternate to 20 or 21 on blink.
 			int layer = 21;
 			if( i == selectedCarIndex )
 				layer = 15;
-			if( carWheel.IsPlayable() )
+			if( wheelCar.IsPlayable() )
 				layer = 15;
-			if( carWheel.crashed && blink ) {
+			if( wheelCar.crashed && blink ) {
 				layer = i == selectedCarIndex ? 21 : 20;
 			}
-			for( int t = 0; t < carWheel.childObjects.Length; t ++ ) {
-				carWheel.childObjects[t].gameObject.layer = layer;
+			for( int t = 0; t < wheelCar.childObjects.Length; t ++ ) {
+				wheelCar.childObjects[t].gameObject.layer = layer;
 			}
 			
-			carWheel.zoomTarget = CalculateCarZoom( i, selectedCarIndex );
+			wheelCar.zoomTarget = CalculateCarZoom( i, selectedCarIndex );
 		}
 	}
 
@@ -211,9 +211,9 @@ public class WheelCarSelector : MonoBehaviour {
 		}
 		// Damps the bump by 25% each frame so the arrow settles back to its rest angle.
 		wheelArrowAngleOffset *= 0.75f;
-		Vector3 d = wheelArrow.localEulerAngles;
-		d.z = wheelArrowInitialAngle + wheelArrowAngleOffset;
-		wheelArrow.localEulerAngles = d;
+		Vector3 arrowAngles = wheelArrow.localEulerAngles;
+		arrowAngles.z = wheelArrowInitialAngle + wheelArrowAngleOffset;
+		wheelArrow.localEulerAngles = arrowAngles;
 	}
 
 	/// <summary>

@@ -113,10 +113,6 @@ public class Car : MonoBehaviour {
 	public bool forcePower;
 	public float dustRate = 10.0f;
 
-    public Car()
-    {
-    }
-
     void Awake() {
 		rb = GetComponent<Rigidbody> ();
 		fireEmission = fire.GetComponent<ParticleSystem> ().emission;

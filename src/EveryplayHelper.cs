@@ -40,7 +40,7 @@ public class EveryplayHelper : MonoBehaviour
 			{
 				// Landscape keeps the screen aspect at a fixed height. At 1920x1080 with height
 				// 100 that gives about 178x100.
-				landscapeThumbnail.sizeDelta = new Vector2((float)Screen.width/(float)Screen.height, 1) * replayThumbnailHeight;
+				landscapeThumbnail.sizeDelta = new Vector2((float)Screen.width/Screen.height, 1) * replayThumbnailHeight;
 			}
 		}
 		if(portraitThumbnail.gameObject.activeSelf != (isPortrait && shouldShow))
@@ -49,7 +49,7 @@ public class EveryplayHelper : MonoBehaviour
 			if(portraitThumbnail.gameObject.activeSelf)
 			{
 				// Portrait keeps the screen aspect at a fixed width. At 1080x1920 that gives 100x178.
-				portraitThumbnail.sizeDelta = new Vector2(1, (float)Screen.height/(float)Screen.width) * replayThumbnailHeight;
+				portraitThumbnail.sizeDelta = new Vector2(1, (float)Screen.height/Screen.width) * replayThumbnailHeight;
 			}
 		}
 	}

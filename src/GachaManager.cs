@@ -435,7 +435,7 @@ public class GachaManager : MonoBehaviour
 					// Wheel slot t sits at t/N of a turn, rotated negatively. With 8 regular
 					// items, index 3 targets -135 degrees. Forced or default items that aren't in
 					// regularItems leave the previous angleTarget in place.
-					wheel.angleTarget = -(((float)t / (float)regularItems.Length) * 360f);
+					wheel.angleTarget = -(((float)t / regularItems.Length) * 360f);
 				}
 			}
 			Game.instance.sound.menuWhoosh.Play();

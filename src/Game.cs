@@ -296,10 +296,8 @@ public class Game : MonoBehaviour
 		GameStates gameState = GameState.GetCurrentState ();
 		bool mainMenu = gameState == GameStates.MainMenu;
 
-		bool heavyMusic = (car.showLeftSparks || car.showRightSparks || gameOver || !gameActuallyStarted) && gameMode == GameModes.Normal;
-		float timeScale = 1f;
 		// Time scale comes only from the car's slow-motion factor.
-		Time.timeScale = timeScale * car.slowMotionFactor;
+		Time.timeScale = car.slowMotionFactor;
 		if (!paused)
 		{
 			if (mainMenu)
@@ -471,25 +469,14 @@ public class Game : MonoBehaviour
 				Vector3 swipeOffset = swipePosition - swipeStart;
 				
 				Vector3 deltaPosition = swipePosition - swipePrevious;
-				// Vertical offset in steps of a tenth of the shorter screen side.
-				int nSwipeUnitsInY = RoundToZero (swipeOffset.y / (Mathf.Min (Screen.height, Screen.width) / ySwipeSteps));
-				bool touchIsPredominatelyHorizontal = 2f * Mathf.Abs (swipeOffset.x) > Mathf.Abs (swipeOffset.y);
-				bool touchIsReallyHorizontal = 4f * Mathf.Abs (swipeOffset.x) > Mathf.Abs (swipeOffset.y);
-				// At an edge lane, a swipe further outward is not treated as horizontal.
-				if (car.lanePhase < .01f && swipeOffset.x < 0 != flipped)
-					touchIsPredominatelyHorizontal = false;
-				if (car.lanePhase > .99f && swipeOffset.x > 0 != flipped)
-					touchIsPredominatelyHorizontal = false;
 
-				bool touchIsHorizontal = true;
 				bool touchIsVertical = false;
 				if (touchIsVertical)
 				{
 					verticalSwipeFactor = swipeOffset.y / Screen.height;
 				}
-				bool swipingOnTheUpperHalf = true;
 
-				if (touchIsHorizontal && swipeOnTouchHalf && swipingOnTheUpperHalf)
+				if (swipeOnTouchHalf)
 				{
 					float currentSwipeStepSize;
 					currentSwipeStepSize = Screen.width / xSwipeSteps;
@@ -497,11 +484,10 @@ public class Game : MonoBehaviour
 					// drag need swipeThreshold steps. The integer division truncates, so width
 					// 1000 gives 25.
 					bool swipeJustExceededThreshold = Mathf.Abs (swipeOffset.x) > currentSwipeStepSize * (firstTwitch ? 1 : swipeThreshold);
-					bool swipeExceededThreshold = true;
 					// A new lane change is accepted only once the car is within half a lane of its
 					// current target, so one fast drag cannot skip several lanes at once.
 					bool swipeFinished = Mathf.Abs(car.lanePhase-car.lanePhaseTarget) < .5f/(laneCount -1);
-					if (swipeJustExceededThreshold && swipeExceededThreshold && swipeFinished)
+					if (swipeJustExceededThreshold && swipeFinished)
 					{
 						SwitchLane(Mathf.Sign(swipeOffset.x) * laneStepSize * flipSign);
 						// Resetting the origin after each switch lets a long drag produce repeated
@@ -725,7 +711,6 @@ public class Game : MonoBehaviour
 		bool wasRewinding = rewinding;
 		rewindingEffective = RewindAllowed ();
 		float upperLimit = .075f;
-		float lowerLimit = .25f;
 		float usableVerticalSwipeFactor = verticalSwipeFactor * (flipped ? -1 : 1);
 		bool gotTapOnEitherSideOfCar = Input.GetMouseButton (0);
 		// Boost param booleans initialization
@@ -927,14 +912,11 @@ public class Game : MonoBehaviour
 			float response = car.turningRotation * car.turningRotationTarget < 0 ? 4 : 1;
 			car.turningRotation = Mathf.MoveTowards (car.turningRotation, car.turningRotationTarget, 120 * deltaTime * response);
 			car.jumpPhase = Mathf.Clamp01 (car.jumpPhase + deltaTime / car.jumpDuration);
-			float jumpOffset = car.jumpCurve.Evaluate (car.jumpPhase) * car.jumpHeight;
 			if (car.actionType == CarActionType.Hover)
 				car.hoverPhase = Mathf.MoveTowards (car.hoverPhase, actionEngaged ? 1 : 0, deltaTime / (actionEngaged ? car.hoverAscendTime : car.hoverDescendTime));
 			else
 				car.hoverPhase = 0f;
-			float hoverOffset = car.hoverPhase * car.hoverHeight;
-			// The car's y is forced to 0 every step. jumpOffset and hoverOffset are computed but
-			// not applied here.
+			// The car's y is forced to 0 every step; jump and hover phases are not applied here.
 			Vector3 carPosition = car.transform.position;
 			carPosition.y = 0;
 			car.transform.position = carPosition;
@@ -1122,7 +1104,6 @@ public class Game : MonoBehaviour
 		camHorizontalOffset = Mathf.Lerp (camHorizontalOffset, baseHorizontalOffset, .125f);
 		camLocalPosition.x = camHorizontalOffset;
 		cam.transform.localPosition = camLocalPosition;
-		float maximumBlindScale = gameState == GameStates.GameOver ? blindScale : lifeBlinds[0].transform.localScale.y;
 		camZoomTarget = blindScale;
 		if (GameState.GetCurrentState () == GameStates.Play)
 			camZoomTarget = 0f;
@@ -1643,7 +1624,6 @@ public class Game : MonoBehaviour
 			return gameName;
 		else
 		{
-			string xpLine = "\n";
 			return score + " $";
 		}
 	}
@@ -1902,7 +1882,6 @@ public class Game : MonoBehaviour
 		else if (!victim.crashed && victim.scaleFactor == 1)
 		{
 
-			bool oldState = victim.running;
 			victim.Crash ();
 			Vector3 crashPos = 0.5f * (victim.transform.position + car.transform.position);
 			victim.rb.AddForceAtPosition (.5f * explosionForce * Vector3.up, crashPos);

@@ -17,11 +17,10 @@ public class GameState : MonoBehaviour {
 		return instance.currentState;
 	}
 	/// <summary>
-	/// The previous state is read but not used; only the new state decides the side effects, which
-	/// fire again even if the state is unchanged.
+	/// Only the new state decides the side effects, which fire again even if the state is
+	/// unchanged.
 	/// </summary>
 	public static void GoTo (GameStates newState) {
-		GameStates previousState = instance.currentState;
 		instance.currentState = newState;
 		if (newState == GameStates.CarSelection) {
 			WheelCarSelector.instance.shouldUpdateGoButton = true;
@@ -38,8 +37,8 @@ public class GameState : MonoBehaviour {
 		return 0;
 	}
 	/// <summary>
-	/// Higher values make the blinds move faster: a quarter speed... rather, game over is half
-	/// speed, the main menu four times and car selection sixteen times the base rate of 1.
+	/// Higher values make the blinds move faster: game over is half speed, the main menu four times
+	/// and car selection sixteen times the base rate of 1.
 	/// </summary>
 	public static float GetBlindChangeSpeedMultiplier () {
 		if (instance.currentState == GameStates.GameOver) {

@@ -22,7 +22,7 @@ public class MusicController : MonoBehaviour {
             else {
                 // Cutoff rises as speed drops from 0.3 toward 0 and falls as life drops; the move
                 // is limited to twice maxHighpassFrequency per second.
-                highpass.cutoffFrequency = Mathf.MoveTowards(highpass.cutoffFrequency, Mathf.Lerp(1f, (float)maxHighpassFrequency, Mathf.Pow(Mathf.InverseLerp(0.3f, 0f, game.car.actualSpeed), 2f) - (1f - game.car.life)), Time.deltaTime * maxHighpassFrequency * 2f);
+                highpass.cutoffFrequency = Mathf.MoveTowards(highpass.cutoffFrequency, Mathf.Lerp(1f, maxHighpassFrequency, Mathf.Pow(Mathf.InverseLerp(0.3f, 0f, game.car.actualSpeed), 2f) - (1f - game.car.life)), Time.deltaTime * maxHighpassFrequency * 2f);
             }
         }
 
@@ -36,10 +36,9 @@ public class MusicController : MonoBehaviour {
             source.pitch = pitch;
         }
 
-        bool rewinding = game.rewinding;
         // During a rewind the music plays backwards only when the rewind takes effect; otherwise
         // it is silenced by zero pitch.
-        if(rewinding) source.pitch *= game.rewindingEffective ? -1 : 0;
+        if(game.rewinding) source.pitch *= game.rewindingEffective ? -1 : 0;
 
         if(game.reviveRewindFramesLeft > 0) {
             // Forces reverse playback while revive rewind frames remain, whatever the earlier
@@ -47,7 +46,6 @@ public class MusicController : MonoBehaviour {
             source.pitch = Mathf.Abs(source.pitch) * -1f;
         }
 
-        bool sloMo = game.actionEngaged && game.car.actionType == CarActionType.SlowMotion;
         // Cube-root scaling softens the drop, e.g. factor 0.5 gives a pitch multiplier of about
         // 0.79.
         source.pitch *= Mathf.Pow(game.car.slowMotionFactor, 0.33f);

@@ -99,7 +99,7 @@ public class ObjectiveIndicator : MonoBehaviour {
             // The residual part carries progress over from earlier runs, so a meter can resume
             // partway. The ratio is clamped, so overshoot still reads as full. A required value of
             // zero leaves the meter empty rather than dividing by zero.
-            if (currentObjective.requiredValue != 0) progress = Mathf.Clamp01((float)(currentObjective.currentlyAchievedValue + currentObjective.residualAchievedValue) / (float)currentObjective.requiredValue);
+            if (currentObjective.requiredValue != 0) progress = Mathf.Clamp01((float)(currentObjective.currentlyAchievedValue + currentObjective.residualAchievedValue) / currentObjective.requiredValue);
             meterScale.y = Mathf.Lerp(meterScale.y, progress, lerpFactorMeter);
             progressMeter.localScale = meterScale;
 

@@ -119,7 +119,6 @@ public class ObjectiveManager : MonoBehaviour {
     public void FillObjectiveList(bool clearResidualValues)
     {
         int lvl = Persistence.LVL;
-        string trackID = Persistence.CurrentTrackID;
         // Only the free indicator slots are filled. If objectives outnumber indicators, the result
         // is zero or negative and nothing is added.
         int spaceInList = objectiveIndicators.Length - currentObjectives.Count;

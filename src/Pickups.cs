@@ -86,9 +86,7 @@ public class Pickups : MonoBehaviour
 
 				pickupIsAllowed = pickupIsAllowed && pickup.availableInArenas[game.trackIndex];
 
-				bool doesBeatProbability = true;
-
-				if (pickupIsAllowed && doesBeatProbability)
+				if (pickupIsAllowed)
 				{
 					// Occurrence multiplier weights the random choice; 0 or below never selects
 					// the pickup.
@@ -122,7 +120,7 @@ public class Pickups : MonoBehaviour
 					// Gives lanes 3, 4 or 0 out of 0..4, never 1 or 2; the lane maps to 0, 0.75, 1
 					// or 0.5 for the first spawn.
 					int laneIndex = (2 + UnityEngine.Random.Range(1,4)) % 5;
-					localTargetPosition.x = Game.GetLaneRadius(((float)laneIndex)/4.0f);
+					localTargetPosition.x = Game.GetLaneRadius(laneIndex/4.0f);
 				}
 				pickups[i].transform.localPosition = localTargetPosition;
 			}
@@ -310,7 +308,6 @@ public class Pickups : MonoBehaviour
 		}
 		else
 		{
-			float radius = Game.GetLaneRadius(0.5f);
 			float angle = 360.0f * UnityEngine.Random.value;
 			// Without a usable ghost the pickup is placed at a random angle around the track.
 			this.transform.eulerAngles = Vector3.up * angle;

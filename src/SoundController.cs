@@ -78,7 +78,6 @@ public class SoundController : MonoBehaviour
 		// Decays by 1 per second, so a full screech fades in about one second.
 		screechAccumulator = Mathf.MoveTowards(Mathf.Clamp01(screechAccumulator + deltaTrigger), 0f, Time.deltaTime * 1f);
 
-		float previousTireLoudness = tireLoop.volume;
 		float idleTireVolume = Mathf.Abs(game.car.speedBoostTarget - game.car.speedBoost) * 10f + Mathf.Max(0,(1f-game.car.speedBoost)) * 0.4f;
 		// Volume moves at most 8 units per second, smoothing sudden changes.
 		tireLoop.volume = Mathf.MoveTowards(tireLoop.volume, tireLoopVolume * (screechAccumulator * game.car.speedBoost * 2f + idleTireVolume), Time.deltaTime * 8f);

@@ -13,9 +13,6 @@ public class TVScreen : MonoBehaviour {
 	/// Tapping the screen triggers the action button with false as its argument.
 	/// </summary>
 	void OnMouseDown() {
-		bool isOver = true; // we can assume its already past the input checks by this point
-		if( isOver ) {
-			GUIController.instance.TapActionButton( false );
-		}
+		GUIController.instance.TapActionButton( false );
 	}
 }

@@ -54,16 +54,14 @@ public class TrackSelectionManager : MonoBehaviour {
 	}
 	
 	public void UpdateTrackGUI() {
-		int totalTracks = game.tracks.Length;
-		int i = game.trackIndex;
-		int trackDisplayNumber = 1 + i;
+		int trackDisplayNumber = 1 + game.trackIndex;
 		string levelString = "LEVEL ";
 		// Level 1 gets an extra space after "LEVEL ".
 		if( trackDisplayNumber == 1 ) levelString += " ";
 		levelString += trackDisplayNumber;
 		textLabel.text = levelString;
 		// channelIdentSprites must have one entry per track, indexed by trackIndex.
-		gui.channelIdent.sprite = gui.channelIdentSprites[ i ];
+		gui.channelIdent.sprite = gui.channelIdentSprites[ game.trackIndex ];
 		gui.UpdateActionButtonAppearance();
 	}
 	

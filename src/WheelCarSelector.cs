@@ -174,8 +174,6 @@ public class WheelCarSelector : MonoBehaviour {
 			
 			WheelCar wheelCar = wheelCars[ i ];
 			
-			bool playable = wheelCar.IsPlayable();
-			
 			// Layer 21 is the default; selected or playable cars use 15, and crashed cars
 			// alternate to 20 or 21 on blink.
 			int layer = 21;
@@ -509,8 +507,6 @@ public class WheelCarSelector : MonoBehaviour {
 	
 	public void SetTargetCar( WheelCar newTargetCar, bool instant ) {
 		
-		WheelCar previous = selectedCar;
-		
 		if( instant ) {
 			targetCarInstant = newTargetCar;
 		} else {
@@ -518,7 +514,7 @@ public class WheelCarSelector : MonoBehaviour {
 		}
 		
 		// The whoosh plays only when the target differs from the current car.
-		if( newTargetCar != previous ) {
+		if( newTargetCar != selectedCar ) {
 			Game.instance.sound.menuWhoosh.Play();
 		}
 	}

@@ -270,7 +270,7 @@ public class Car : MonoBehaviour {
 			Vector3 pos = 0.5f * (transform.position + collision.collider.transform.position);
 			// The force is applied at the midpoint between car and obstacle, so the car tips as
 			// well as lifts; it scales with speedBoost.
-			rb.AddForceAtPosition (1.5f * speedBoost * 5000 * Vector3.up, pos);
+			rb.AddForceAtPosition (1.5f * speedBoost * Game.explosionForce * Vector3.up, pos);
 
 			game.BadCrash ();
 		}

@@ -3,7 +3,7 @@ using Xunit;
 public class StartTests
 {
 	[Fact]
-	public void Job01_Start_CountsTheSessionRestoresSavesAndEntersCarSelection()
+	public void Start_CountsTheSessionRestoresSavesAndEntersCarSelection()
 	{
 		using (var s = new Session())
 		{

@@ -3,14 +3,14 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-public class Group1JobTests
+public class MenusAndRaceJobTests
 {
 	static string Status(string output) { string[] lines = output.TrimEnd().Split('\n'); return lines[lines.Length - 1]; }
 
 	static int Lane(string status) { return int.Parse(Regex.Match(status, @"lane (\d)").Groups[1].Value); }
 
 	[Fact]
-	public void Job02_MainMenuAndTracks_BrowseLockedTrackAndPlayFourWays()
+	public void MainMenuAndTracks_BrowseLockedTrackAndPlayFourWays()
 	{
 		using (var s = new Session())
 		{
@@ -36,7 +36,7 @@ public class Group1JobTests
 	}
 
 	[Fact]
-	public void Job03_CarWheel_SwipeAndTapSelectCarsAndLabelsFollow()
+	public void CarWheel_SwipeAndTapSelectCarsAndLabelsFollow()
 	{
 		using (var s = new Session())
 		{
@@ -58,7 +58,7 @@ public class Group1JobTests
 	}
 
 	[Fact]
-	public void Job04_BuyAndRent_SpendCashAndXPFollows()
+	public void BuyAndRent_SpendCashAndXPFollows()
 	{
 		using (var s = new Session())
 		{
@@ -77,7 +77,7 @@ public class Group1JobTests
 	}
 
 	[Fact]
-	public void Job05_Race_RunUpStartLineLapsSpeedAndHud()
+	public void Race_RunUpStartLineLapsSpeedAndHud()
 	{
 		using (var s = new Session())
 		{
@@ -100,7 +100,7 @@ public class Group1JobTests
 	}
 
 	[Fact]
-	public void Job06_Steering_KeysSwipesAndHalfScreenButtonsSaved()
+	public void Steering_KeysSwipesAndHalfScreenButtonsSaved()
 	{
 		using (var s = new Session())
 		{
@@ -121,7 +121,7 @@ public class Group1JobTests
 	}
 
 	[Fact]
-	public void Job07_CarAction_HoldDrainsMeterAndActionTypesToggle()
+	public void CarAction_HoldDrainsMeterAndActionTypesToggle()
 	{
 		using (var s = new Session())
 		{
@@ -150,7 +150,7 @@ public class Group1JobTests
 	}
 
 	[Fact]
-	public void Job08_Cops_CrashRestartsBeforeFirstLapEndsGameAfterAndCopsPileUp()
+	public void Cops_CrashRestartsBeforeFirstLapEndsGameAfterAndCopsPileUp()
 	{
 		using (var s = new Session())
 		{
@@ -165,7 +165,7 @@ public class Group1JobTests
 	}
 
 	[Fact]
-	public void Job09_Pickups_MoneyRaisesCash()
+	public void Pickups_MoneyRaisesCash()
 	{
 		using (var s = new Session(4))
 		{
@@ -178,7 +178,7 @@ public class Group1JobTests
 	}
 
 	[Fact]
-	public void Job09_Pickups_TicketsOpenTheExit()
+	public void Pickups_TicketsOpenTheExit()
 	{
 		using (var s = new Session())
 		{

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Group1RuleTests
+public class MenusAndRaceRuleTests
 {
 	[Fact]
 	public void Game_SwitchLane_ClampsToTheTrackAndIsSilentAtTheEdges()

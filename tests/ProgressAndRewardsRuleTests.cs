@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class Group2RuleTests
+public class ProgressAndRewardsRuleTests
 {
 	[Fact]
 	public void MissionFlow_ProgressIsRememberedAcrossRestartAndASolvedTrackAsksForMore()

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-public class Group2JobTests
+public class ProgressAndRewardsJobTests
 {
 	internal static string WaitForGameOver(Session s)
 	{
@@ -19,7 +19,7 @@ public class Group2JobTests
 	}
 
 	[Fact]
-	public void Job10_GameOverAndContinue_PayCashAndWatchAdReviveTapLeavesSavingTotals()
+	public void GameOverAndContinue_PayCashAndWatchAdReviveTapLeavesSavingTotals()
 	{
 		using (var s = new Session())
 		{
@@ -52,7 +52,7 @@ public class Group2JobTests
 	}
 
 	[Fact]
-	public void Job11_Objectives_SolvedInOrderLastOneUnlocksNextTrackAndLoopGivesXP()
+	public void Objectives_SolvedInOrderLastOneUnlocksNextTrackAndLoopGivesXP()
 	{
 		using (var s = new Session())
 		{
@@ -82,7 +82,7 @@ public class Group2JobTests
 	}
 
 	[Fact]
-	public void Job12_UnlockTrackForCash_SpendsCashLevelsUpAndEnablesPlay()
+	public void UnlockTrackForCash_SpendsCashLevelsUpAndEnablesPlay()
 	{
 		using (var s = new Session())
 		{
@@ -101,7 +101,7 @@ public class Group2JobTests
 	}
 
 	[Fact]
-	public void Job13_PauseAndSettings_ResumeRewindFromUiAndSettingsSurviveRestart()
+	public void PauseAndSettings_ResumeRewindFromUiAndSettingsSurviveRestart()
 	{
 		using (var s = new Session())
 		{
@@ -129,7 +129,7 @@ public class Group2JobTests
 	}
 
 	[Fact]
-	public void Job14_Gacha_HurryByAdSpinTheWheelAndReceiveThePrize()
+	public void Gacha_HurryByAdSpinTheWheelAndReceiveThePrize()
 	{
 		using (var s = new Session())
 		{
@@ -145,7 +145,7 @@ public class Group2JobTests
 	}
 
 	[Fact]
-	public void Job15_BribeMachine_StoppingOnWinningSpritesCostsThePriceAndWinningReturns()
+	public void BribeMachine_StoppingOnWinningSpritesCostsThePriceAndWinningReturns()
 	{
 		using (var s = new Session(3))
 		{
@@ -180,7 +180,7 @@ public class Group2JobTests
 	}
 
 	[Fact]
-	public void Job16_Reset_PicksTheBestCarAndEveryThirdResetAboveLevelZeroShowsAnInterstitial()
+	public void Reset_PicksTheBestCarAndEveryThirdResetAboveLevelZeroShowsAnInterstitial()
 	{
 		using (var s = new Session())
 		{
@@ -197,7 +197,7 @@ public class Group2JobTests
 	}
 
 	[Fact]
-	public void Job17_Ads_WatchAdForCashFromTheStorePanelPaysAndCounts()
+	public void Ads_WatchAdForCashFromTheStorePanelPaysAndCounts()
 	{
 		using (var s = new Session())
 		{
@@ -211,7 +211,7 @@ public class Group2JobTests
 	}
 
 	[Fact]
-	public void Job18_Highscores_BestKeptShownReportedAndBoardShown()
+	public void Highscores_BestKeptShownReportedAndBoardShown()
 	{
 		using (var s = new Session())
 		{

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-public class Group3RuleTests
+public class SavesServicesAndExtrasRuleTests
 {
 	[Fact]
 	public void Persistence_LevelIsStoredScrambledAndUnlocksCountByKey()

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Group3JobTests
+public class SavesServicesAndExtrasJobTests
 {
 	static GameObject Active(string name)
 	{
@@ -11,7 +11,7 @@ public class Group3JobTests
 	}
 
 	[Fact]
-	public void Job19_Persistence_SavesSurviveRestartAndResetAllKeepsOnlySettings()
+	public void Persistence_SavesSurviveRestartAndResetAllKeepsOnlySettings()
 	{
 		using (var s = new Session())
 		{
@@ -38,7 +38,7 @@ public class Group3JobTests
 	}
 
 	[Fact]
-	public void Job20_Analytics_FlurryAndLegacyEventsArePrinted()
+	public void Analytics_FlurryAndLegacyEventsArePrinted()
 	{
 		using (var s = new Session())
 		{
@@ -53,7 +53,7 @@ public class Group3JobTests
 	}
 
 	[Fact]
-	public void Job21_InAppPurchase_UnpaidStoreKeepsCarsLockedSavedUnlockAllFreesThem()
+	public void InAppPurchase_UnpaidStoreKeepsCarsLockedSavedUnlockAllFreesThem()
 	{
 		using (var s = new Session())
 		{
@@ -71,7 +71,7 @@ public class Group3JobTests
 	}
 
 	[Fact]
-	public void Job22_LocalNotifications_ScheduledOnSecondGachaClaim()
+	public void LocalNotifications_ScheduledOnSecondGachaClaim()
 	{
 		using (var s = new Session(2))
 		{
@@ -86,7 +86,7 @@ public class Group3JobTests
 	}
 
 	[Fact]
-	public void Job23_DebugPanel_ButtonsChangeLevelCashObjectiveCarsAndClearAll()
+	public void DebugPanel_ButtonsChangeLevelCashObjectiveCarsAndClearAll()
 	{
 		using (var s = new Session())
 		{
@@ -108,7 +108,7 @@ public class Group3JobTests
 	}
 
 	[Fact]
-	public void Job24_Carousels_BrowseByButtonsSwipeAndTapWithLockAndPrice()
+	public void Carousels_BrowseByButtonsSwipeAndTapWithLockAndPrice()
 	{
 		using (var s = new Session())
 		{
@@ -140,7 +140,7 @@ public class Group3JobTests
 	}
 
 	[Fact]
-	public void Job25_Missions_CopHuntDrawsItsPickupsAndFinishesOnLapsAndKills()
+	public void Missions_CopHuntDrawsItsPickupsAndFinishesOnLapsAndKills()
 	{
 		using (var s = new Session(2))
 		{
@@ -164,7 +164,7 @@ public class Group3JobTests
 	}
 
 	[Fact]
-	public void Job26_SceneEffects_MenuSawSpritesGoButtonGyroTickerBlitzAndMute()
+	public void SceneEffects_MenuSawSpritesGoButtonGyroTickerBlitzAndMute()
 	{
 		using (var s = new Session())
 		{
@@ -200,7 +200,7 @@ public class Group3JobTests
 	}
 
 	[Fact]
-	public void Job26_SceneEffects_RaceLightsFollowerPaintMusicAndZoom()
+	public void SceneEffects_RaceLightsFollowerPaintMusicAndZoom()
 	{
 		using (var s = new Session(1))
 		{

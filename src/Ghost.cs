@@ -192,8 +192,8 @@ public class Ghost : MonoBehaviour {
 		}
 		if (collision.gameObject.CompareTag ("Obstacle")) {
 			if (game.gameOver) {
-				Vector3 sample = (collision.transform.position + transform.position) * 0.5f;
-				rb.AddForceAtPosition (2500 * Vector3.up, sample);
+				Vector3 crashPos = (collision.transform.position + transform.position) * 0.5f;
+				rb.AddForceAtPosition (2500 * Vector3.up, crashPos);
 				if (!crashed) {
 					Crash ();
 					game.smallCrashSound.Play ();

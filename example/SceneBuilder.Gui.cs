@@ -147,7 +147,7 @@ public static partial class SceneBuilder
 		gui.carTapHitArea = Kit.Make("Car tap area", gui.transform).transform;
 		HoldButton("Car", gui.carTapHitArea, gui.TapCarDown, gui.TapCarUp);
 		gui.pleaseWaitPanel = Kit.Make("Please wait", gui.transform, false);
-		gui.payCashUnlockLevelButton = unlockButtons[0];
+		gui.payCashUnlockLevelButton = unlockButton;
 
 		Kit.Fill(gui);
 		BuildTrackSelection();

@@ -18,7 +18,7 @@ public static partial class SceneBuilder
 	static Pickups pickups;
 	static Track[] tracks;
 	static WheelCar[] wheelCars;
-	static Button[] unlockButtons = new Button[trackIDs.Length];
+	static Button unlockButton;
 
 	/// <summary>A point on the ring track, where Game.MoveBody puts a car at that phase and lane.</summary>
 	public static Vector3 Ring(float phase, float lane, float height = 0)
@@ -123,6 +123,8 @@ public static partial class SceneBuilder
 		Sphere(spawnPoint, 1.4f, true, "Add New Ghost");
 
 		tracks = new Track[trackIDs.Length];
+		GameObject unlockAdvert = Kit.Make("Unlock advert", null, false);
+		unlockButton = Kit.Button("Unlock track", unlockAdvert.transform, () => Advertising.instance.TapUnlockTrackForCash());
 		for (int t = 0; t < tracks.Length; t++)
 		{
 			Track track = Kit.Make("Track " + trackIDs[t]).AddComponent<Track>();
@@ -134,8 +136,7 @@ public static partial class SceneBuilder
 			track.cashMultiplier = 1 + t;
 			track.winConditions = travel.ToArray();
 			track.conditionMascots = new[] { Kit.Make("Ticket mascot 0", track.transform), Kit.Make("Ticket mascot 1", track.transform) };
-			track.unlockableMainMenuAdvertisments = new[] { Kit.Make("Unlock advert " + trackIDs[t], track.transform, false) };
-			unlockButtons[t] = Kit.Button("Unlock track", track.unlockableMainMenuAdvertisments[0].transform, () => Advertising.instance.TapUnlockTrackForCash());
+			track.unlockableMainMenuAdvertisments = new[] { unlockAdvert };
 			Kit.Add<CircularSaw>("Saw", track.transform);
 			tracks[t] = track;
 		}

@@ -363,6 +363,7 @@ public class GUIController : MonoBehaviour
         // pulses as the next one to play.
         mainMenuPlayButton.interactable = trackIndex <= lvl;
         mainMenuPlayButton.GetComponent<PulseScale>().pulse = trackIndex == lvl;
+        payCashUnlockLevelButton.interactable = Advertising.GetTrackUnlockPrice() <= Persistence.StashedCash;
     }
 
     public void UpdateMainMenuUnlockableAdventisments(int lvl, int trackIndex) {

@@ -128,7 +128,7 @@ public class MenusAndRaceJobTests
 			Assert.Contains("toggle Jump [off] (disabled)", s.Do("show"));
 			Assert.Contains("toggle TimeToughen [on]", s.Do("tap TimeToughen", "show"));
 			Assert.Equal(CarActionType.TimeToughen, Persistence.ActionType);
-			string levelUp = s.Do("tap Menu", "tap Next track", "gui +$1000", "tap Unlock track", "tap Play", "show");
+			string levelUp = s.Do("gui +$1000", "tap Menu", "tap Next track", "tap Unlock track", "tap Play", "show");
 			Assert.Contains("toggle Jump [off]\n", levelUp);
 			Assert.Contains("toggle Hover [on]\n", levelUp);
 			Assert.Contains("toggle Rewind [off] (disabled)", levelUp);

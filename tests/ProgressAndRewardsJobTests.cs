@@ -89,9 +89,13 @@ public class ProgressAndRewardsJobTests
 			string menu = s.Do("tap Menu", "tap Next track", "show");
 			Assert.Contains("[MainMenu] cash 3000 | track city", menu);
 			Assert.Contains("button Play (disabled)", menu);
-			Assert.Contains("button Unlock track", menu);
+			Assert.Contains("button Unlock track (disabled)", menu);
+			Assert.Contains("no active button or toggle named Unlock track", s.Do("tap Unlock track"));
+			Assert.Contains("[MainMenu] cash 3000 | track city", s.Do("show"));
+			Assert.Equal(0, Persistence.LVL);
 
-			menu = s.Do("gui +$1000", "tap Unlock track", "show");
+			Assert.Contains("button Unlock track\n", s.Do("gui +$1000", "tap Prev track", "tap Next track", "show"));
+			menu = s.Do("tap Unlock track", "show");
 			Assert.Contains("[MainMenu] cash 400 | track city", menu);
 			Assert.Equal(1, Persistence.LVL);
 			Assert.DoesNotContain("button Unlock track", menu);
